@@ -1,0 +1,37 @@
+using UnityEngine;
+using Assets.Common.Scripts;
+
+public class AppQuit : MonoBehaviour {
+
+
+	private UnityJavaBridge _unityJavaBridgeScript;
+
+	// Use this for initialization
+	void Start () {
+		_unityJavaBridgeScript = GetUnityJavaBridge();
+	}
+	
+	// Update is called once per frame
+	void Update () {
+        // Retries each frame until the bridge object exists.
+        if (_unityJavaBridgeScript == null)
+            _unityJavaBridgeScript = GetUnityJavaBridge();
+	}
+
+	public void Quit()
+	{
+		_unityJavaBridgeScript.QuitGame();
+	}
+
+
+	/// <summary>
+	/// Finds the bridge by name; if that object is absent Find returns null and GetComponent
+	/// throws.
+	/// </summary>
+	private UnityJavaBridge GetUnityJavaBridge()
+	{
+		GameObject unityJavaBridge = GameObject.Find("UnityJavaBridge");
+		UnityJavaBridge unityJavaBridgeScript = unityJavaBridge.GetComponent<UnityJavaBridge>();
+		return unityJavaBridgeScript;
+	}
+}

@@ -1,0 +1,85 @@
+using System;
+using System.Globalization;
+using UnityEngine;
+
+namespace Assets.Cengatrix.Scripts
+{
+    public class BlockData
+    {
+        public float X;
+        public float Y;
+        public float Z;
+        public float W;
+        int roundX;
+        int roundY;
+        int roundZ;
+        int roundW;
+        public int F;
+
+        public BlockType T;
+
+        public BlockData(float x, float y, float z, float w, int frameCount, BlockType blockType)
+        {
+            X = x;
+            Y = y;
+            Z = z;
+            W = w;
+            F = frameCount;
+            T = blockType;
+        }
+
+        // Serializer
+        public string toString()
+        { 
+            // Values within 0.01 of a whole number are written as integers to shorten the payload.
+            roundX = Mathf.RoundToInt(X);
+            roundY = Mathf.RoundToInt(Y);
+            roundZ = Mathf.RoundToInt(Z);
+            roundW = Mathf.RoundToInt(W);
+
+
+            string payload = string.Empty;
+            // x coord
+            payload += Mathf.Abs(X - roundX).CompareTo(0.01f) < 0 ? roundX.ToString() : X.ToString("F2", CultureInfo.InvariantCulture);
+            payload += ",";
+            // y coord
+            payload += Mathf.Abs(Y - roundY).CompareTo(0.01f) < 0 ? roundY.ToString() : Y.ToString("F2", CultureInfo.InvariantCulture);
+            payload += ",";
+            // z coord
+            payload += Mathf.Abs(Z - roundZ).CompareTo(0.01f) < 0 ? roundZ.ToString() : Z.ToString("F2", CultureInfo.InvariantCulture);
+            payload += ",";
+            // w coord
+            payload += Mathf.Abs(W - roundW).CompareTo(0.01f) < 0 ? roundW.ToString() : W.ToString("F2", CultureInfo.InvariantCulture);
+            payload += ",";
+            // frame count
+            payload += F.ToString();
+            payload += ",";
+            // block type
+            payload += ((int)T).ToString();
+
+            return payload;
+        }
+
+
+        public static BlockData fromString(string payload)
+        {
+            // Split the message according to ',' chars
+            string[] data = payload.Split(new char[] { ',' });
+
+            // X
+            float X = Convert.ToSingle(data[0], CultureInfo.InvariantCulture);
+            // Y
+            float Y = Convert.ToSingle(data[1], CultureInfo.InvariantCulture);
+            // Z
+            float Z = Convert.ToSingle(data[2], CultureInfo.InvariantCulture);
+            // W
+            float W = Convert.ToSingle(data[3], CultureInfo.InvariantCulture);
+            // Frame count
+            int F = Convert.ToInt32(data[4]);
+            // Block type
+            BlockType T = (BlockType)Convert.ToInt32(data[5]);
+            // Create and return BlockData using constructor
+            return new BlockData(X, Y, Z, W, F, T);
+        }
+    }
+}
