@@ -130,7 +130,7 @@ namespace Assets.Backgammon.Scripts
             {
                 // The replay phase is chosen by whose turn comes next. When it ends, MyReplay
                 // moves to WaitForOpponent and any other phase moves to MyTurn.
-                ChangeGameState(_turnMine ? GameState.MyReplay : GameState.OpponentReplay);
+                ChangeGameState(_turnMine ? GameState.OpponentReplay : GameState.MyReplay);
                 if (!_gameFinished)
                 {
                     // Draw here means "game still running": replay ends by handing over the turn
@@ -556,7 +556,7 @@ namespace Assets.Backgammon.Scripts
                 for (var i = 0; i < 6; i++)
                 {
                     if (Lanes.transform.GetChild(i).GetComponent<LaneController>().LaneColor == UserColor ||
-                        Lanes.transform.GetChild(i).GetComponent<LaneController>().LaneColor == GameColor.None ||
+                        Lanes.transform.GetChild(i).GetComponent<LaneController>().LaneColor == GameColor.Gray ||
                         Lanes.transform.GetChild(i).childCount < 2)
                     {
                         return false;

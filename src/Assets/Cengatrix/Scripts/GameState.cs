@@ -50,6 +50,11 @@ namespace Assets.Cengatrix.Scripts
         /// <summary>
         /// Player Won game.
         /// </summary>
-        WinGame
+        WinGame,
+
+        /// <summary>
+        /// The move is over: its records are sent, then the game waits for the opponent.
+        /// </summary>
+        None
     }
 }

@@ -1,7 +1,7 @@
 using UnityEngine;
 using SmartLocalization;
 
-namespace Assets.SmartLocalization.Examples
+namespace SmartLocalization.Examples
 {
     public class LoadLanguage : MonoBehaviour
     {

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using Assets.Common.Scripts;
-using Assets.Curling.Scripts.Actions;
 using UnityEngine;
 
 namespace Assets.Curling.Scripts.Controllers {
