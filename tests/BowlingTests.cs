@@ -173,13 +173,13 @@ namespace Tests
             TestGame.Open("--game bowling --creator 2 --turn 1 --data file", Data(Row("7 2"), Row(), shot));
 
             Assert.Equal(GameState.MyReplay, Game.State);
-            Assert.True(Engine.Find("Replay Camera").activeSelf);
+            Assert.True(Engine.Find("ReplayCamera").activeSelf);
             Assert.Equal("9", Frame("CreatorFrames", 0).ScoreText.text);
             TestGame.Run("frames 10");
             Assert.Equal(10f, Game.Ball.transform.position.z, 3);
             TestGame.Run("wait 1");
             Assert.Equal(GameState.MyTurn, Game.State);
-            Assert.False(Engine.Find("Replay Camera").activeSelf);
+            Assert.False(Engine.Find("ReplayCamera").activeSelf);
             Assert.Equal(0f, Game.Ball.transform.position.z, 3);
             Bowl(Pins(10));
             Assert.True(Frame("OpponentFrames", 0).IsStrike);
@@ -248,7 +248,7 @@ namespace Tests
         }
 
         [Theory]
-        [InlineData(2, 50)]
+        [InlineData(100, 50)]
         [InlineData(0, 10)]
         public void TooSlowOrFlatSwipeIsIgnored(float pixels, int frames)
         {

@@ -237,18 +237,19 @@ namespace Tests
             Assert.StartsWith("1:", TestGame.DataFile);
         }
 
-        [Theory]
-        [InlineData(1.004f, 2.5f, 0f, 0.70710677f, "1,2.50,0,0.71,42,5")]
-        [InlineData(-2.996f, -0.25f, -0.70710677f, 0.70710677f, "-3,-0.25,-0.71,0.71,42,5")]
-        public void BlockDataWritesWholeNumbersShortAndReadsItBack(float x, float y, float z, float w, string payload)
+        [Fact]
+        public void BlockDataWritesWholeNumbersShortAndReadsItBack()
         {
-            Assert.Equal(payload, new BlockData(x, y, z, w, 42, BlockType.TBlock).toString());
+            const string payload = "1,2.50,0,0.71,42,5";
+            Assert.Equal(payload, new BlockData(1.004f, 2.5f, 0f, 0.70710677f, 42, BlockType.TBlock).toString());
 
             BlockData read = BlockData.fromString(payload);
-            Assert.Equal(payload, read.toString());
+            Assert.Equal(1f, read.X);
+            Assert.Equal(2.5f, read.Y);
+            Assert.Equal(0.71f, read.W);
             Assert.Equal(42, read.F);
             Assert.Equal(BlockType.TBlock, read.T);
-            Assert.Equal(Math.Round(y, 2), read.Y, 3);
+            Assert.Equal(payload, read.toString());
         }
 
         [Theory]

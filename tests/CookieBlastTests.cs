@@ -133,14 +133,18 @@ namespace Tests
         public void PlayAgainRestartsAndSendsAPlayAgainMove()
         {
             TestGame.Open("--game cookieblast --creator 0 --turn 0 --data file", OpponentMove("5,6"));
-            TestGame.Run("wait 2", "click Canvas/PlayAgainButton", "wait 1");
+            TestGame.Run("wait 2");
+            GameEngine previous = GameEngine.Instance;
+            TestGame.Run("click Canvas/PlayAgainButton", "wait 1");
+
+            Assert.False(previous.IsDataLoaded);
+            Assert.Empty(previous.WillRandomGeneratedItem);
 
             UnityJavaBridge.Message message = UnityJavaBridge.Instance.initMessage;
             Assert.Equal(new object[] { 1, 1, "", UnityJavaBridge.TAG_COMMAND_OPEN_GAME },
                 new object[] { message.creator, message.turn, message.data, message.command });
             GameEngine engine = GameEngine.Instance;
-            Assert.False(engine.IsDataLoaded);
-            Assert.Empty(engine.WillRandomGeneratedItem);
+            Assert.NotSame(previous, engine);
             Assert.Equal(PLAYER_COLOR.RED, engine.PlayerColor);
             Assert.Equal("Blast cookies", Text("Canvas/UITop/StateText"));
             Assert.Equal(new[] { 20, 20 }, new[] { engine.Board.target1Left, engine.Board.target2Left });

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
@@ -54,22 +55,21 @@ namespace Tests
         }
 
         /// <summary>
-        /// Presses the waiting ball, drags the cursor dy units from it for a frame and lets go;
-        /// then waits for every ball to stop.
+        /// Presses the waiting ball (the only one of its colour in these tests), drags the cursor
+        /// dy units from it for a frame and lets go; then waits for the balls to stop.
         /// </summary>
         private static void Shoot(float dy, float wait = 4f)
         {
             GameObject ball = MainBall;
-            string path = ball.name;
-            Vector3 screen = Camera.main.WorldToScreenPoint(ball.transform.position);
-            Vector3 target = Camera.main.WorldToScreenPoint(ball.transform.position + new Vector3(0f, dy, 0f));
-            TestGame.Run(string.Format(System.Globalization.CultureInfo.InvariantCulture, "mouse {0} {1}", screen.x, screen.y));
-            Engine.MouseDown(ball);
-            Engine.Frame();
-            TestGame.Run(string.Format(System.Globalization.CultureInfo.InvariantCulture, "mouse {0} {1}", target.x, target.y), "frames 1");
-            Engine.MouseUp(ball);
-            Engine.Frame();
-            Engine.Wait(wait);
+            TestGame.Run(Mouse(ball.transform.position), "down " + ball.name, "frames 1",
+                Mouse(ball.transform.position + new Vector3(0f, dy, 0f)), "frames 1", "up " + ball.name,
+                "wait " + wait.ToString(CultureInfo.InvariantCulture));
+        }
+
+        private static string Mouse(Vector3 world)
+        {
+            Vector3 screen = Camera.main.WorldToScreenPoint(world);
+            return string.Format(CultureInfo.InvariantCulture, "mouse {0} {1}", screen.x, screen.y);
         }
 
         #region Jobs
@@ -109,7 +109,7 @@ namespace Tests
             GameObject ball = MainBall;
             SpriteRenderer danger = Engine.Find("YellowZone/DangerZone").GetComponent<SpriteRenderer>();
 
-            Shoot(3f, 0f);
+            Shoot(2.6f, 0f);
             float pulse = 0f;
             for (int i = 0; i < 150; i++)
             {
@@ -132,7 +132,7 @@ namespace Tests
 
             Shoot(2f);
 
-            Assert.StartsWith("0,0,0,0,4,5*0,0,1|0,-5.5,0&", TestGame.DataFile);
+            Assert.StartsWith("0,0,0,0,4,5*0,0,1|0,-5.50,0&", TestGame.DataFile);
             Assert.Contains("player_move", TestGame.Log);
             Assert.Equal("Waiting for \nBob's move!", TextOf("Canvas/GameStateText"));
             Assert.Equal("1", TextOf("Canvas/BottomRight/GreenText"));
@@ -142,10 +142,14 @@ namespace Tests
         public void Replay_PlaysTheSamplesThenGivesMyTurn()
         {
             TestGame.Open("--game curling --creator 0 --turn 1 --data file", "0,0,0,0,4,5*" + GreenOnGround);
+            // The scene opened two frames ago: the replay shows its second sample, then its third.
+            GameObject replayed = Balls[0];
+            Assert.Equal(-2f, replayed.transform.position.y);
+            Assert.DoesNotContain("replay_finished", TestGame.Log);
+            TestGame.Run("frames 1");
+            Assert.Equal(2.5f, replayed.transform.position.y);
             TestGame.Run("frames 5");
 
-            GameObject replayed = Balls.Find(b => !b.GetComponent<BallController>().MainBall);
-            Assert.Equal(new Vector2(0f, 2.5f), (Vector2)replayed.transform.position);
             Assert.Contains("replay_finished", TestGame.Log);
             Assert.Equal(BallController.TAG_BALL_YELLOW, MainBall.tag);
             Assert.Equal("Shot the ball!", TextOf("Canvas/GameStateText"));

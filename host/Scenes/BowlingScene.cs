@@ -64,7 +64,7 @@ namespace Host.Scenes
             smoothCamera.Target = ball.transform;
             smoothCamera.FollowCameraObject = pinDeck;
 
-            GameObject replayCamera = SceneKit.Object("Replay Camera", null, typeof(Camera));
+            GameObject replayCamera = SceneKit.Object("ReplayCamera", null, typeof(Camera));
             replayCamera.transform.position = new Vector3(0f, 2f, 20f);
             replayCamera.AddComponent<ReplayCamera>();
             replayCamera.SetActive(false);

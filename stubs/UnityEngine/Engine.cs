@@ -615,7 +615,9 @@ namespace UnityEngine
             var source = original as GameObject ?? (original as Component)?.gameObject;
             if (source == null)
             {
-                var asset = (Object)RuntimeHelpers.GetUninitializedObject(original.GetType());
+                var type = original.GetType();
+                var asset = (Object)(type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                    ? Activator.CreateInstance(type, true) : RuntimeHelpers.GetUninitializedObject(type));
                 CopyFields(original, asset, new Dictionary<object, object>(), typeof(Object));
                 asset.name = original.name + "(Clone)";
                 return asset;

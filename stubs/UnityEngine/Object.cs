@@ -9,12 +9,12 @@ namespace UnityEngine
     public class Object
     {
         static int s_nextId;
-        readonly int m_Id = --s_nextId;
+        int m_Id;
         string m_Name = "";
         internal bool m_Destroyed;
 
         public virtual string name { get => m_Name; set => m_Name = value; }
-        public int GetInstanceID() => m_Id;
+        public int GetInstanceID() => m_Id != 0 ? m_Id : m_Id = --s_nextId;
 
         internal static bool Alive(Object o) => (object)o != null && !o.m_Destroyed;
 
@@ -28,7 +28,7 @@ namespace UnityEngine
         public static bool operator !=(Object a, Object b) => !(a == b);
         public static implicit operator bool(Object o) => Alive(o);
         public override bool Equals(object other) => other is Object o ? this == o : other == null && !Alive(this);
-        public override int GetHashCode() => m_Id;
+        public override int GetHashCode() => GetInstanceID();
         public override string ToString() => name + " (" + GetType().FullName + ")";
 
         public static Object Instantiate(Object original) => Core.Instantiate(original, null, false, null, null);

@@ -46,8 +46,12 @@ namespace Assets.Bowling.Scripts
         /// </summary>
         public float KnockedAngle = 30f;
 
+        /// <summary>
+        /// True while the ball isn't in the user's hand: from the throw until the next throw, and
+        /// whenever it isn't the user's turn, so BallThrower ignores presses and releases then.
+        /// </summary>
         [HideInInspector]
-        public bool Shoot;
+        public bool Shoot = true;
         [HideInInspector]
         public bool BallFellDown;
         [HideInInspector]
@@ -238,6 +242,7 @@ namespace Assets.Bowling.Scripts
         public void Restart()
         {
             StopAllCoroutines();
+            Shoot = true;
             _turnMine = true;
             _isCreator = true;
             _shouldPlayAgain = true;
@@ -257,7 +262,7 @@ namespace Assets.Bowling.Scripts
         {
             yield return null;
 
-            Shoot = false;
+            Shoot = true;
             CameraFollow = false;
             ShootIndex = 0;
             ResetPins();
@@ -346,6 +351,7 @@ namespace Assets.Bowling.Scripts
                     _myTurnInfo.Shots[ShootIndex] = new TurnInfo.Shot();
                     _myTurnInfo.Shots[ShootIndex].InitialState.PinSteps = GetPinSteps();
                     ResetBall();
+                    Shoot = false;
                     FollowCamera.GetComponent<SmoothCamera>().SetDeltaInitial();
                     FollowCamera.GetComponent<SmoothCamera>().Reset();
                     CameraFollow = false;
@@ -468,7 +474,6 @@ namespace Assets.Bowling.Scripts
             _shotEnding = true;
             yield return new WaitForSeconds(PinSettleTime);
 
-            Shoot = false;
             CameraFollow = false;
             _ballRigidbody.velocity = Vector3.zero;
             _ballRigidbody.angularVelocity = Vector3.zero;
