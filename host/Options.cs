@@ -16,6 +16,11 @@ namespace Host
         public string Data = "empty";
         public bool Share;
         public bool Extra;
+        public bool Switch;
+        public bool GameSwitch;
+        public bool RealTime;
+        public bool WriteInitial;
+        public bool WriteComing;
         public string Script;
 
         public static Options Parse(string[] args)
@@ -55,6 +60,21 @@ namespace Host
                         break;
                     case "--extra":
                         options.Extra = true;
+                        break;
+                    case "--switch":
+                        options.Switch = true;
+                        break;
+                    case "--game-switch":
+                        options.GameSwitch = true;
+                        break;
+                    case "--real-time":
+                        options.RealTime = true;
+                        break;
+                    case "--write-initial":
+                        options.WriteInitial = true;
+                        break;
+                    case "--write-coming":
+                        options.WriteComing = true;
                         break;
                     case "--script":
                         options.Script = Value(args, ref i);

@@ -40,6 +40,11 @@ namespace Host
             emulator.OpponentName = options.Opponent;
             emulator.BooleanExtra = options.Extra;
             emulator.ShareActive = options.Share;
+            emulator.SwitchGame = options.Switch;
+            emulator.EnableGameSwitch = options.GameSwitch;
+            emulator.EnableRealTimeData = options.RealTime;
+            emulator.WriteDataAsInitial = options.WriteInitial;
+            emulator.WriteDataAsComing = options.WriteComing;
             emulator.EmptyData = options.Data == "empty";
             emulator.ReadFromInitialData = options.Data == "initial";
             emulator.FixedData = options.Data == "fixed";
