@@ -43,7 +43,7 @@ namespace Host.Scenes
                 blocks[i].AddComponent<Block>().BlockType = type;
                 replayBlocks[i] = Block(type + "Replay", BlockSizes[i], prefabs, true);
                 replayBlocks[i].AddComponent<BlockReplay>().BlockType = type;
-                effects[i] = SceneKit.Object(type + "Effect", prefabs, typeof(ParticleSystem), typeof(CFX_AutoDestructShuriken));
+                effects[i] = SceneKit.Object(type + "Effect", prefabs, typeof(ParticleSystem), typeof(CFX_AutoDestructShuriken), typeof(CFX_InspectorHelp));
                 ParticleSystem.MainModule main = effects[i].GetComponent<ParticleSystem>().main;
                 main.duration = 1f;
             }
@@ -130,12 +130,12 @@ namespace Host.Scenes
         }
 
         /// <summary>
-        /// A canvas element whose text FontResizer scales (designed for a 1920 pixel high screen).
+        /// A canvas element whose text FontResizer scales (designed for a 1280 pixel high screen).
         /// </summary>
         private static GameObject Resized(string name, GameObject canvas, params System.Type[] components)
         {
             GameObject element = SceneKit.Object(name, canvas, components);
-            element.AddComponent<FontResizer>().UiBaseScreenHeight = 1920f;
+            element.AddComponent<FontResizer>().UiBaseScreenHeight = 1280f;
             return element;
         }
 

@@ -25,6 +25,7 @@ namespace Host.Scenes
             level.target1 = 20;
             level.target2 = 20;
             SceneKit.Object("AudioManager", null, typeof(AudioManager));
+            SceneKit.Object("Tutorial").AddComponent<PrintHere>().message = "CookieBlast";
 
             #region Canvas
             GameObject canvas = SceneKit.Object("Canvas", null, typeof(RectTransform));
