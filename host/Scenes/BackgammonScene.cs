@@ -23,12 +23,7 @@ namespace Host.Scenes
 
         public static void Build()
         {
-            GameObject camera = SceneKit.Object("Main Camera", null, typeof(Camera));
-            camera.tag = "MainCamera";
-            camera.transform.position = new Vector3(0f, 0f, -10f);
-            Camera cam = camera.GetComponent<Camera>();
-            cam.orthographic = true;
-            cam.orthographicSize = 9.6f;
+            SceneKit.MainCamera(new Vector3(0f, 0f, -10f), 9.6f);
 
             #region Canvas
             GameObject canvas = SceneKit.Object("Canvas", null, typeof(RectTransform));
@@ -53,14 +48,11 @@ namespace Host.Scenes
                 SceneKit.Object("ShareButton", losePanel, typeof(RectTransform))
             });
 
-            GameObject playAgainButton = SceneKit.Object("PlayAgainButton", winLose, typeof(RectTransform), typeof(Animator));
-            PlayAgain playAgain = playAgainButton.AddComponent<PlayAgain>();
-            playAgainButton.AddComponent<AnimatedButton>().onClick.AddListener(playAgain.RestartGame);
+            AnimatedButton playAgain = SceneKit.Button("PlayAgainButton", winLose);
+            playAgain.onClick.AddListener(playAgain.gameObject.AddComponent<PlayAgain>().RestartGame);
             winLose.SetActive(false);
 
-            GameObject quitButton = SceneKit.Object("QuitButton", canvas, typeof(RectTransform), typeof(Animator));
-            AppQuit appQuit = quitButton.AddComponent<AppQuit>();
-            quitButton.AddComponent<AnimatedButton>().onClick.AddListener(appQuit.Quit);
+            SceneKit.QuitButton(canvas);
             #endregion
 
             #region Board

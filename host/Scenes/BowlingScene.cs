@@ -55,11 +55,7 @@ namespace Host.Scenes
             #endregion
 
             #region Cameras
-            GameObject followCamera = SceneKit.Object("Main Camera", null, typeof(Camera));
-            followCamera.tag = "MainCamera";
-            followCamera.transform.position = ball.transform.position + new Vector3(0f, 1.8f, -1.7f);
-            followCamera.GetComponent<Camera>().orthographic = true;
-            followCamera.GetComponent<Camera>().orthographicSize = 3f;
+            GameObject followCamera = SceneKit.MainCamera(ball.transform.position + new Vector3(0f, 1.8f, -1.7f), 3f);
             SmoothCamera smoothCamera = followCamera.AddComponent<SmoothCamera>();
             smoothCamera.Target = ball.transform;
             smoothCamera.FollowCameraObject = pinDeck;
@@ -103,14 +99,11 @@ namespace Host.Scenes
             SceneKit.Set(ui, "_drawPanel", Panel("DrawPanel", winLose, ui, "_drawScoreText"));
             SceneKit.Set(ui, "_shareButtons", new[] { SceneKit.Object("ShareButton", winLose, typeof(RectTransform)) });
 
-            GameObject playAgainButton = SceneKit.Object("PlayAgainButton", winLose, typeof(RectTransform), typeof(Animator));
-            PlayAgainBowling playAgain = playAgainButton.AddComponent<PlayAgainBowling>();
-            playAgainButton.AddComponent<AnimatedButton>().onClick.AddListener(playAgain.RestartGame);
+            AnimatedButton playAgain = SceneKit.Button("PlayAgainButton", winLose);
+            playAgain.onClick.AddListener(playAgain.gameObject.AddComponent<PlayAgainBowling>().RestartGame);
             winLose.SetActive(false);
 
-            GameObject quitButton = SceneKit.Object("QuitButton", canvas, typeof(RectTransform), typeof(Animator));
-            AppQuit appQuit = quitButton.AddComponent<AppQuit>();
-            quitButton.AddComponent<AnimatedButton>().onClick.AddListener(appQuit.Quit);
+            SceneKit.QuitButton(canvas);
             #endregion
 
             GameEngine engine = SceneKit.Object("GameEngine").AddComponent<GameEngine>();

@@ -22,12 +22,7 @@ namespace Host.Scenes
 
         public static void Build()
         {
-            GameObject camera = SceneKit.Object("Main Camera", null, typeof(Camera), typeof(SmoothCamera2D));
-            camera.tag = "MainCamera";
-            camera.transform.position = new Vector3(0f, 0f, -10f);
-            Camera cam = camera.GetComponent<Camera>();
-            cam.orthographic = true;
-            cam.orthographicSize = 9.6f;
+            GameObject camera = SceneKit.MainCamera(new Vector3(0f, 0f, -10f), 9.6f, typeof(SmoothCamera2D));
             camera.GetComponent<SmoothCamera2D>().FollowSpeed = 2f;
 
             #region Prefabs
@@ -63,17 +58,17 @@ namespace Host.Scenes
             ui.MaxReplaySpeedFactor = 2;
             ui.ReplaySpeed = Resized("ReplaySpeed", canvas, typeof(Image));
             ui.ReplaySpeedText = SceneKit.Text("Text", ui.ReplaySpeed);
-            Button(ui.ReplaySpeed).onClick.AddListener(ui.ChangeReplaySpeed);
+            ui.ReplaySpeed.AddComponent<Animator>();
+            ui.ReplaySpeed.AddComponent<AnimatedButton>().onClick.AddListener(ui.ChangeReplaySpeed);
 
             // Restarting is offered once the game has ended.
             foreach (GameObject endBg in new[] { ui.RedBg, ui.GreenBg })
             {
-                GameObject playAgain = SceneKit.Object("PlayAgainButton", endBg, typeof(RectTransform), typeof(Image));
-                Button(playAgain).onClick.AddListener(playAgain.AddComponent<PlayAgain>().RestartGame);
+                AnimatedButton playAgain = SceneKit.Button("PlayAgainButton", endBg);
+                playAgain.onClick.AddListener(playAgain.gameObject.AddComponent<PlayAgain>().RestartGame);
             }
 
-            GameObject quit = SceneKit.Object("QuitButton", canvas, typeof(RectTransform), typeof(Image));
-            Button(quit).onClick.AddListener(quit.AddComponent<AppQuit>().Quit);
+            SceneKit.QuitButton(canvas);
             #endregion
 
             SceneKit.Object("SoundHandler", null, typeof(AudioSource), typeof(SoundHandler));
@@ -137,12 +132,6 @@ namespace Host.Scenes
             GameObject element = SceneKit.Object(name, canvas, components);
             element.AddComponent<FontResizer>().UiBaseScreenHeight = 1280f;
             return element;
-        }
-
-        private static AnimatedButton Button(GameObject element)
-        {
-            element.AddComponent<Animator>();
-            return element.AddComponent<AnimatedButton>();
         }
     }
 }

@@ -42,16 +42,14 @@ namespace Host.Scenes
             popup.Target3 = Target("Target3", popup.gameObject);
             popup.Target4 = Target("Target4", popup.gameObject);
 
-            GameObject playAgainButton = SceneKit.Object("PlayAgainButton", canvas, typeof(RectTransform), typeof(Animator));
-            SceneTransition transition = playAgainButton.AddComponent<SceneTransition>();
+            AnimatedButton playAgainButton = SceneKit.Button("PlayAgainButton", canvas);
+            SceneTransition transition = playAgainButton.gameObject.AddComponent<SceneTransition>();
             transition.scene = Name;
-            PlayAgain playAgain = playAgainButton.AddComponent<PlayAgain>();
+            PlayAgain playAgain = playAgainButton.gameObject.AddComponent<PlayAgain>();
             playAgain.toReloadScene = transition;
-            playAgainButton.AddComponent<AnimatedButton>().onClick.AddListener(playAgain.RestartGame);
+            playAgainButton.onClick.AddListener(playAgain.RestartGame);
 
-            GameObject quitButton = SceneKit.Object("QuitButton", canvas, typeof(RectTransform), typeof(Animator));
-            AppQuit appQuit = quitButton.AddComponent<AppQuit>();
-            quitButton.AddComponent<AnimatedButton>().onClick.AddListener(appQuit.Quit);
+            SceneKit.QuitButton(canvas);
             #endregion
 
             Board board = SceneKit.Object("Board").AddComponent<Board>();

@@ -25,12 +25,7 @@ namespace Host.Scenes
 
         public static void Build()
         {
-            GameObject camera = SceneKit.Object("Main Camera", null, typeof(Camera));
-            camera.tag = "MainCamera";
-            camera.transform.position = new Vector3(0f, 0f, -10f);
-            Camera cam = camera.GetComponent<Camera>();
-            cam.orthographic = true;
-            cam.orthographicSize = 9.6f;
+            SceneKit.MainCamera(new Vector3(0f, 0f, -10f), 9.6f);
 
             #region Sheet
             Box("InsideChecker", "B_InsideChecker", new Vector3(0f, 0f, 0f), new Vector2(10f, 16f));
@@ -80,14 +75,11 @@ namespace Host.Scenes
             SceneKit.Set(ui, "_losePanel", Panel("LosePanel", winLose, ui, "_lostScore"));
             SceneKit.Set(ui, "_shareButtons", new[] { SceneKit.Object("ShareButton", winLose, typeof(RectTransform)) });
 
-            GameObject playAgainButton = SceneKit.Object("PlayAgainButton", winLose, typeof(RectTransform), typeof(Animator));
-            PlayAgain playAgain = playAgainButton.AddComponent<PlayAgain>();
-            playAgainButton.AddComponent<AnimatedButton>().onClick.AddListener(playAgain.RestartGame);
+            AnimatedButton playAgain = SceneKit.Button("PlayAgainButton", winLose);
+            playAgain.onClick.AddListener(playAgain.gameObject.AddComponent<PlayAgain>().RestartGame);
             winLose.SetActive(false);
 
-            GameObject quitButton = SceneKit.Object("QuitButton", canvas, typeof(RectTransform), typeof(Animator));
-            AppQuit appQuit = quitButton.AddComponent<AppQuit>();
-            quitButton.AddComponent<AnimatedButton>().onClick.AddListener(appQuit.Quit);
+            SceneKit.QuitButton(canvas);
             #endregion
         }
 
