@@ -183,14 +183,6 @@ namespace Assets.Bowling.Scripts
         #endregion
 
         #region BaseGameController
-        public override void OpponentMessage(string message)
-        {
-        }
-
-        public override void PlayerMessage(string message)
-        {
-        }
-
         /// <summary>
         /// Entry point for a turn pushed by the host. Empty data means a new game: both rows start
         /// blank.

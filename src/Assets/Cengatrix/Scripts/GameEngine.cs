@@ -336,14 +336,6 @@ namespace Assets.Cengatrix.Scripts
             }
         }
 
-        public override void OpponentMessage(string message)
-        {
-        }
-
-        public override void PlayerMessage(string message)
-        {
-        }
-
         private bool _isCalculatingTopPosition;
 
         /// <summary>

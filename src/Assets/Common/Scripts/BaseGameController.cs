@@ -37,9 +37,13 @@ namespace Assets.Common.Scripts
 
         public abstract void FinishGame(UnityJavaBridge.GameState state, string data, UnityJavaBridge.Message message);
 
-        public abstract void OpponentMessage(string message);
+        public virtual void OpponentMessage(string message)
+        {
+        }
 
-        public abstract void PlayerMessage(string message);
+        public virtual void PlayerMessage(string message)
+        {
+        }
         #endregion
 
         #region ToJava
