@@ -21,6 +21,7 @@ namespace Host
         public bool RealTime;
         public bool WriteInitial;
         public bool WriteComing;
+        public string Language;
         public string Script;
 
         public static Options Parse(string[] args)
@@ -75,6 +76,9 @@ namespace Host
                         break;
                     case "--write-coming":
                         options.WriteComing = true;
+                        break;
+                    case "--language":
+                        options.Language = Value(args, ref i);
                         break;
                     case "--script":
                         options.Script = Value(args, ref i);

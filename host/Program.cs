@@ -18,7 +18,7 @@ namespace Host
             "usage: --game backgammon|bowling|jengatrix|cookieblast|curling [--creator N] [--turn N]\n" +
             "  [--command OPEN_GAME|GAME_FINISHED] [--state WIN|LOSE|DRAW] [--opponent NAME]\n" +
             "  [--data empty|file|initial|fixed] [--share] [--extra] [--switch] [--game-switch]\n" +
-            "  [--real-time] [--write-initial] [--write-coming] [--script FILE]\n" +
+            "  [--real-time] [--write-initial] [--write-coming] [--language NAME] [--script FILE]\n" +
             "commands: frames N | wait SECONDS | mouse X Y | down [PATH] | up [PATH] | click PATH |\n" +
             "  key NAME | place PATH X Y Z [RX RY RZ] | show [PATH] | quit";
 

@@ -49,7 +49,9 @@ namespace Host
             emulator.ReadFromInitialData = options.Data == "initial";
             emulator.FixedData = options.Data == "fixed";
 
-            new GameObject("LoadLanguage").AddComponent<LoadLanguage>();
+            LoadLanguage loadLanguage = new GameObject("LoadLanguage").AddComponent<LoadLanguage>();
+            loadLanguage.EditorDefaultLang = options.Language;
+            loadLanguage.SetToEditorDefault = options.Language != null;
         }
     }
 }

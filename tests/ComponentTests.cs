@@ -18,15 +18,16 @@ namespace Tests
         private const string Backgammon = "--game backgammon --creator 1 --turn 1 --data empty";
 
         [Theory]
-        [InlineData("en-US", false)]
-        [InlineData("fr-FR", true)]
-        public void LoadLanguageTakesTheDeviceLanguageOnlyWhenItsFileShips(string culture, bool loadsDefault)
+        [InlineData("en-US", "", false)]
+        [InlineData("fr-FR", "", true)]
+        [InlineData("en-US", " --language de", false)]
+        public void LoadLanguageTakesTheDeviceLanguageWhenItsFileShipsThenTheEditorDefault(string culture, string options, bool loadsDefault)
         {
             CultureInfo device = CultureInfo.CurrentUICulture;
             CultureInfo.CurrentUICulture = new CultureInfo(culture);
             try
             {
-                TestGame.Open(Backgammon);
+                TestGame.Open(Backgammon + options);
             }
             finally
             {
@@ -34,6 +35,7 @@ namespace Tests
             }
 
             Assert.Equal(loadsDefault, TestGame.Log.Contains("The device language is not available in the current application. Loading default."));
+            Assert.Equal(options != "", TestGame.Log.Contains("No language file for de"));
             Assert.True(LanguageManager.HasInstance);
             Assert.Equal("DICE", Engine.Find("Canvas/RollText").GetComponent<Text>().text);
         }
