@@ -44,12 +44,6 @@ namespace UnityEngine
             return Read(json, reader => Serializer.Deserialize(reader, type));
         }
 
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            if (string.IsNullOrEmpty(json)) return;
-            Read(json, reader => { Serializer.Populate(reader, objectToOverwrite); return null; });
-        }
-
         static object Read(string json, Func<JsonReader, object> read)
         {
             try
@@ -175,13 +169,6 @@ namespace UnityEngine
     {
         readonly byte[] m_Bytes;
         readonly string m_Text;
-
-        public TextAsset() : this("") { }
-        public TextAsset(string text)
-        {
-            m_Text = text ?? "";
-            m_Bytes = System.Text.Encoding.UTF8.GetBytes(m_Text);
-        }
 
         internal TextAsset(string name, byte[] bytes, string text)
         {

@@ -89,7 +89,7 @@ namespace UnityEngine
         {
             public MonoBehaviour Owner;
             public string Method;
-            public float Due, Repeat;
+            public float Due;
             public int Frame;
         }
 
@@ -820,8 +820,8 @@ namespace UnityEngine
                 }
         }
 
-        internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeat) =>
-            s_Invokes.Add(new InvokeEntry { Owner = owner, Method = method, Due = Time + time, Repeat = repeat, Frame = FrameCount });
+        internal static void AddInvoke(MonoBehaviour owner, string method, float time) =>
+            s_Invokes.Add(new InvokeEntry { Owner = owner, Method = method, Due = Time + time, Frame = FrameCount });
 
         internal static void CancelInvoke(MonoBehaviour owner, string method) =>
             s_Invokes.RemoveAll(e => e.Owner == (object)owner && (method == null || e.Method == method));
@@ -831,8 +831,7 @@ namespace UnityEngine
             foreach (var e in s_Invokes.ToArray())
             {
                 if (!s_Invokes.Contains(e) || e.Frame >= FrameCount || Time + 1e-4f < e.Due) continue;
-                if (e.Repeat > 0f) e.Due += e.Repeat;
-                else s_Invokes.Remove(e);
+                s_Invokes.Remove(e);
                 if (FindMethod(e.Owner.GetType(), e.Method, false) == null)
                     Debug.LogError("Trying to Invoke method: " + e.Owner.GetType().Name + "." + e.Method + " couldn't be called.");
                 else Send(e.Owner, e.Method);
@@ -913,7 +912,7 @@ namespace UnityEngine
                 handled |= FindMethod(c.GetType(), message, true) != null;
             if (!handled) return;
             object arg = trigger ? other
-                : is2D ? new Collision2D((Collider2D)self, (Collider2D)other) : (object)new Collision((Collider)self, (Collider)other);
+                : is2D ? new Collision2D((Collider2D)self, (Collider2D)other) : (object)new Collision((Collider)other);
             SendToObject(self.m_GameObject, message, arg);
         }
 

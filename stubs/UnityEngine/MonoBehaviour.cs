@@ -23,18 +23,15 @@ namespace UnityEngine
         /// <summary>Runs the routine at once up to its first yield.</summary>
         public Coroutine StartCoroutine(IEnumerator routine) => Core.StartCoroutine(this, routine, null);
 
-        public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
-
-        public Coroutine StartCoroutine(string methodName, object value)
+        public Coroutine StartCoroutine(string methodName)
         {
-            var method = Core.FindMethod(GetType(), methodName, value != null);
+            var method = Core.FindMethod(GetType(), methodName, false);
             if (method == null)
             {
                 Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
                 return null;
             }
-            var routine = (IEnumerator)method.Invoke(this, method.GetParameters().Length == 0 ? null : new[] { value });
-            return Core.StartCoroutine(this, routine, methodName);
+            return Core.StartCoroutine(this, (IEnumerator)method.Invoke(this, null), methodName);
         }
 
         public void StopCoroutine(IEnumerator routine) => Core.StopCoroutines(this, co => co.m_Routine == routine);
@@ -43,9 +40,7 @@ namespace UnityEngine
         public void StopAllCoroutines() => Core.StopCoroutines(this, co => true);
 
         /// <summary>Calls the named method (any visibility) after time seconds of game time.</summary>
-        public void Invoke(string methodName, float time) => Core.AddInvoke(this, methodName, time, -1f);
-        public void InvokeRepeating(string methodName, float time, float repeatRate) =>
-            Core.AddInvoke(this, methodName, time, repeatRate);
+        public void Invoke(string methodName, float time) => Core.AddInvoke(this, methodName, time);
         public void CancelInvoke() => Core.CancelInvoke(this, null);
         public void CancelInvoke(string methodName) => Core.CancelInvoke(this, methodName);
     }

@@ -51,7 +51,6 @@ namespace UnityEngine
         /// <summary>Destroys the object at the end of the frame (or t seconds later).</summary>
         public static void Destroy(Object obj) => Core.Destroy(obj, 0f);
         public static void Destroy(Object obj, float t) => Core.Destroy(obj, t);
-        public static void DestroyImmediate(Object obj) => Core.DestroyNow(obj);
         public static void DontDestroyOnLoad(Object target) => Core.DontDestroyOnLoad(target);
 
         public static Object FindObjectOfType(Type type)
@@ -63,7 +62,6 @@ namespace UnityEngine
             }
             return null;
         }
-        public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
     }
 
     public sealed class GameObject : Object
@@ -166,7 +164,6 @@ namespace UnityEngine
                 if (go.m_Tag == tag) return go;
             return null;
         }
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {
             var list = new List<GameObject>();

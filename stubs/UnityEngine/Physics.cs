@@ -16,7 +16,6 @@ namespace UnityEngine
         public float mass { get; set; } = 1f;
         public float drag { get; set; }
         public float angularDrag { get; set; } = 0.05f;
-        public bool useGravity { get; set; } = true;
         public bool isKinematic { get; set; }
 
         public Vector3 position { get => transform.position; set => transform.position = value; }
@@ -35,7 +34,6 @@ namespace UnityEngine
         }
 
         public void MovePosition(Vector3 position) => transform.position = position;
-        public void MoveRotation(Quaternion rot) => transform.rotation = rot;
         public void Sleep() { velocity = Vector3.zero; angularVelocity = Vector3.zero; }
 
         internal void Step(float dt)
@@ -77,7 +75,6 @@ namespace UnityEngine
             velocity += mode == ForceMode2D.Impulse ? force / mass : force / mass * Core.Dt;
 
         public void MovePosition(Vector2 position) => this.position = position;
-        public void MoveRotation(float angle) => rotation = angle;
         public void Sleep() { velocity = Vector2.zero; angularVelocity = 0f; }
 
         internal void Step(float dt)
@@ -170,10 +167,8 @@ namespace UnityEngine
 
     public struct ContactPoint2D
     {
+        /// <summary>The middle of the overlap of the two bounds.</summary>
         public Vector2 point { get; internal set; }
-        public Vector2 normal { get; internal set; }
-        public Collider2D collider { get; internal set; }
-        public Collider2D otherCollider { get; internal set; }
     }
 
     /// <summary>What OnCollisionEnter2D gets: collider/gameObject/rigidbody are the other side's.</summary>
@@ -182,57 +177,31 @@ namespace UnityEngine
         internal Collision2D(Collider2D self, Collider2D other)
         {
             collider = other;
-            otherCollider = self;
             rigidbody = other.attachedRigidbody;
-            otherRigidbody = self.attachedRigidbody;
-            relativeVelocity = (rigidbody != null ? rigidbody.velocity : Vector2.zero) - (otherRigidbody != null ? otherRigidbody.velocity : Vector2.zero);
             Bounds a = self.bounds, b = other.bounds;
-            var point = (Vector2)(Vector3.Scale(Vector3.one * 0.5f,
-                new Vector3(Math.Max(a.min.x, b.min.x) + Math.Min(a.max.x, b.max.x), Math.Max(a.min.y, b.min.y) + Math.Min(a.max.y, b.max.y), 0f)));
-            var normal = ((Vector2)a.center - (Vector2)b.center).normalized;
-            contacts = new[] { new ContactPoint2D { point = point, normal = normal, collider = other, otherCollider = self } };
+            var point = new Vector2(Math.Max(a.min.x, b.min.x) + Math.Min(a.max.x, b.max.x), Math.Max(a.min.y, b.min.y) + Math.Min(a.max.y, b.max.y)) * 0.5f;
+            contacts = new[] { new ContactPoint2D { point = point } };
         }
 
         public Collider2D collider { get; }
-        public Collider2D otherCollider { get; }
         public Rigidbody2D rigidbody { get; }
-        public Rigidbody2D otherRigidbody { get; }
         public Transform transform => collider.transform;
         public GameObject gameObject => collider.gameObject;
-        public Vector2 relativeVelocity { get; }
         public ContactPoint2D[] contacts { get; }
-        public int contactCount => contacts.Length;
-    }
-
-    public struct ContactPoint
-    {
-        public Vector3 point { get; internal set; }
-        public Vector3 normal { get; internal set; }
-        public Collider thisCollider { get; internal set; }
-        public Collider otherCollider { get; internal set; }
     }
 
     /// <summary>What OnCollisionEnter gets: collider/gameObject/rigidbody are the other side's.</summary>
     public class Collision
     {
-        internal Collision(Collider self, Collider other)
+        internal Collision(Collider other)
         {
             collider = other;
             rigidbody = other.attachedRigidbody;
-            var own = self.attachedRigidbody;
-            relativeVelocity = (rigidbody != null ? rigidbody.velocity : Vector3.zero) - (own != null ? own.velocity : Vector3.zero);
-            Bounds a = self.bounds, b = other.bounds;
-            var point = new Vector3(Math.Max(a.min.x, b.min.x) + Math.Min(a.max.x, b.max.x),
-                Math.Max(a.min.y, b.min.y) + Math.Min(a.max.y, b.max.y), Math.Max(a.min.z, b.min.z) + Math.Min(a.max.z, b.max.z)) * 0.5f;
-            contacts = new[] { new ContactPoint { point = point, normal = (a.center - b.center).normalized, thisCollider = self, otherCollider = other } };
         }
 
         public Collider collider { get; }
         public Rigidbody rigidbody { get; }
         public Transform transform => collider.transform;
         public GameObject gameObject => collider.gameObject;
-        public Vector3 relativeVelocity { get; }
-        public ContactPoint[] contacts { get; }
-        public int contactCount => contacts.Length;
     }
 }

@@ -8,7 +8,6 @@ namespace UnityEngine
     public class Renderer : Component
     {
         public bool enabled { get; set; } = true;
-        public int sortingOrder { get; set; }
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
     }
 
@@ -16,8 +15,6 @@ namespace UnityEngine
     {
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
 
         /// <summary>The sprite's size times the lossy scale (as rotated), around the position.</summary>
         public override Bounds bounds
@@ -171,10 +168,7 @@ namespace UnityEngine
     {
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
-        public bool loop { get; set; }
-        public bool isPlaying => false;
         public void Play() { }
-        public void Stop() { }
         public void PlayOneShot(AudioClip clip) { }
         public void PlayOneShot(AudioClip clip, float volumeScale) { }
     }
@@ -200,9 +194,6 @@ namespace UnityEngine
         {
             foreach (var k in keys) AddKey(k);
         }
-
-        public Keyframe[] keys => m_Keys.ToArray();
-        public int length => m_Keys.Count;
 
         public int AddKey(float time, float value) => AddKey(new Keyframe(time, value));
 

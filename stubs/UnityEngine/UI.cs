@@ -16,7 +16,6 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction call) => m_Listeners.Add(call);
         public void RemoveListener(UnityAction call) => m_Listeners.Remove(call);
-        public void RemoveAllListeners() => m_Listeners.Clear();
 
         public void Invoke()
         {
@@ -135,7 +134,6 @@ namespace UnityEngine.UI
     public class Image : Graphic
     {
         public Sprite sprite { get; set; }
-        public float fillAmount { get; set; } = 1f;
     }
 
     public class Selectable : UIBehaviour
