@@ -92,12 +92,7 @@ namespace Host.Scenes
                 UiImage(i.ToString(), pinIndex);
             PinIndexManager pinIndexManager = pinIndex.AddComponent<PinIndexManager>();
 
-            GameObject winLose = SceneKit.Object("WinLosePanel", canvas, typeof(RectTransform));
-            SceneKit.Set(ui, "_winLosePanel", winLose);
-            SceneKit.Set(ui, "_winPanel", Panel("WinPanel", winLose, ui, "_winScoreText"));
-            SceneKit.Set(ui, "_losePanel", Panel("LosePanel", winLose, ui, "_loseScoreText"));
-            SceneKit.Set(ui, "_drawPanel", Panel("DrawPanel", winLose, ui, "_drawScoreText"));
-            SceneKit.Set(ui, "_shareButtons", new[] { SceneKit.Object("ShareButton", winLose, typeof(RectTransform)) });
+            GameObject winLose = SceneKit.ResultPanel(canvas, ui, "_winScoreText", "_loseScoreText", "_drawScoreText");
 
             AnimatedButton playAgain = SceneKit.Button("PlayAgainButton", winLose);
             playAgain.onClick.AddListener(playAgain.gameObject.AddComponent<PlayAgainBowling>().RestartGame);
@@ -146,14 +141,6 @@ namespace Host.Scenes
                 frames[i] = frame;
             }
             return frames;
-        }
-
-        private static GameObject Panel(string name, GameObject parent, UiControllerBowling ui, string scoreField)
-        {
-            GameObject panel = SceneKit.Object(name, parent, typeof(RectTransform));
-            SceneKit.Set(ui, scoreField, SceneKit.Text("Score", panel));
-            panel.SetActive(false);
-            return panel;
         }
     }
 }

@@ -68,12 +68,7 @@ namespace Host.Scenes
             ui.YellowText.gameObject.tag = "B_ScoreYellow";
             SceneKit.Set(ui, "_gameStateText", SceneKit.Text("GameStateText", canvas));
 
-            GameObject winLose = SceneKit.Object("WinLosePanel", canvas, typeof(RectTransform));
-            SceneKit.Set(ui, "_winLosePanel", winLose);
-            SceneKit.Set(ui, "_winPanel", Panel("WinPanel", winLose, ui, "_winScore"));
-            SceneKit.Set(ui, "_drawPanel", Panel("DrawPanel", winLose, ui, "_drawScore"));
-            SceneKit.Set(ui, "_losePanel", Panel("LosePanel", winLose, ui, "_lostScore"));
-            SceneKit.Set(ui, "_shareButtons", new[] { SceneKit.Object("ShareButton", winLose, typeof(RectTransform)) });
+            GameObject winLose = SceneKit.ResultPanel(canvas, ui, "_winScore", "_lostScore", "_drawScore");
 
             AnimatedButton playAgain = SceneKit.Button("PlayAgainButton", winLose);
             playAgain.onClick.AddListener(playAgain.gameObject.AddComponent<PlayAgain>().RestartGame);
@@ -135,14 +130,6 @@ namespace Host.Scenes
             GameObject corner = SceneKit.Object(name, canvas, typeof(RectTransform));
             corner.transform.localPosition = position;
             return corner;
-        }
-
-        private static GameObject Panel(string name, GameObject parent, UIController ui, string scoreField)
-        {
-            GameObject panel = SceneKit.Object(name, parent, typeof(RectTransform));
-            SceneKit.Set(ui, scoreField, SceneKit.Text("Score", panel));
-            panel.SetActive(false);
-            return panel;
         }
     }
 }
