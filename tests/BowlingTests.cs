@@ -32,9 +32,9 @@ namespace Tests
 
         /// <summary>
         /// A throw down the lane that tips the given pins, then waits until the pins are counted
-        /// and the next throw or turn has begun.
+        /// and the next throw or turn has begun. Returns the banner that slid in from the left, if any.
         /// </summary>
-        private static void Bowl(params int[] knocked)
+        private static string Bowl(params int[] knocked)
         {
             Swipe(300, 10);
             Assert.Equal(GameState.Recording, Game.State);
@@ -43,7 +43,15 @@ namespace Tests
                 Vector3 p = Engine.Find("Pins/Pin" + pin).transform.position;
                 TestGame.Run(string.Format(CultureInfo.InvariantCulture, "place Pins/Pin{0} {1} {2} {3} 90 0 0", pin, p.x, p.y, p.z));
             }
-            TestGame.Run("wait 6");
+            string banner = null;
+            for (int i = 0; i < 300; i++)
+            {
+                TestGame.Run("frames 1");
+                foreach (string name in new[] { "SpareImage", "StrikeImage" })
+                    if (Engine.Find("Canvas/" + name).transform.localPosition.x < 0)
+                        banner = name;
+            }
+            return banner;
         }
 
         private static int[] Pins(int count)
@@ -141,6 +149,19 @@ namespace Tests
             FrameController frame = Frame("CreatorFrames", 4);
             Assert.Equal("X1-", frame.FirstThrowText.text + frame.SecondThrowText.text + frame.ThirdThrowText.text);
             Assert.Equal("19", frame.ScoreText.text);
+        }
+
+        [Fact]
+        public void LastFrame_TenIsAStrikeOnlyOnAFullRack()
+        {
+            string lastFrame = Data(Row("1 1", "1 1", "1 1", "1 1"), Row("2 2", "2 2", "2 2", "2 2"));
+            TestGame.Open("--game bowling --creator 1 --turn 1 --data file", lastFrame);
+            Assert.Null(Bowl());
+            Assert.Equal("SpareImage", Bowl(Pins(10)));
+
+            TestGame.Open("--game bowling --creator 1 --turn 1 --data file", lastFrame);
+            Assert.Equal("StrikeImage", Bowl(Pins(10)));
+            Assert.Equal("StrikeImage", Bowl(Pins(10)));
         }
 
         [Fact]

@@ -98,6 +98,10 @@ namespace Assets.Bowling.Scripts
         private bool _shouldPlayAgain;
         private bool _shotEnding;
         private float _shotTime;
+        /// <summary>
+        /// Set when the last frame's rack was reset after a strike or spare for the coming throw.
+        /// </summary>
+        private bool _rackReset;
         #endregion
 
         public static GameEngine Instance { get; private set; }
@@ -475,8 +479,9 @@ namespace Assets.Bowling.Scripts
             var frame = frames[CurrentFrame].GetComponent<FrameController>();
             var downPins = CountKnockedPins();
             var done = frame.AddPins(downPins);
-            // Ten in one throw is a strike; the last frame takes a strike on any throw.
-            if (downPins == 10 && (ShootIndex == 0 || frame.Index == 4))
+            // Ten in one throw is a strike when the rack was full for it: the first throw, or a last
+            // frame's throw after the rack was reset. Otherwise ten down is a spare.
+            if (downPins == 10 && (ShootIndex == 0 || _rackReset))
             {
                 UiController.MoveInStrike();
             }
@@ -500,7 +505,8 @@ namespace Assets.Bowling.Scripts
             {
                 ShootIndex++;
                 // The last frame's extra throws after a strike or spare get a full rack again.
-                if (StandingPinCount() == 0)
+                _rackReset = StandingPinCount() == 0;
+                if (_rackReset)
                 {
                     ResetPins();
                 }
