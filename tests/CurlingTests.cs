@@ -17,7 +17,7 @@ namespace Tests
     /// <summary>
     /// Curling through the host. The camera shows 100 pixels a unit with the world origin at the
     /// screen centre (540, 960); green throws up from (0, -5.5), yellow down from (0, 5.5).
-    /// GroundGreen is y 1..4, GroundYellow y -4..-1, the yellow zone y 4.5..7.5.
+    /// GroundGreen is y 1..4, GroundYellow y -4..-1, the yellow zone y 4..8.
     /// </summary>
     public class CurlingTests
     {
@@ -123,6 +123,19 @@ namespace Tests
             Assert.Equal(1, Controller.BaseScoreYellow);
             Assert.Equal("1", TextOf("Canvas/TopLeft/YellowText"));
             Assert.StartsWith("0,0,0,1,4,5*", TestGame.DataFile);
+        }
+
+        [Fact]
+        public void Score_BallAtRestJustPastMyGroundScoresNothing()
+        {
+            TestGame.Open("--game curling --creator 1 --turn 1 --data empty");
+            GameObject ball = MainBall;
+
+            Shoot(2.2f);
+
+            Assert.InRange(ball.transform.position.y, 4f, 4.5f);
+            Assert.False(ball.GetComponent<BallController>().IsPoint);
+            Assert.Equal("0", TextOf("Canvas/BottomRight/GreenText"));
         }
 
         [Fact]

@@ -11,8 +11,9 @@ namespace Host.Scenes
     /// orthographic camera (1 unit = 100 pixels, screen centre = world origin). Green throws from
     /// (0, -5.5) up the sheet and scores on GroundGreen (y 1..4); yellow throws from (0, 5.5) down
     /// and scores on GroundYellow (y -4..-1). Each colour's OpponentZone is at its own end
-    /// (y 4.5..7.5 yellow, -7.5..-4.5 green) and collects the other colour's balls that stop there.
-    /// The inside checker holds the sheet (y -8..8).
+    /// (y 4..8 yellow, -8..-4 green) and collects the other colour's balls that stop there, so the
+    /// floors tile the sheet from its ends to the grounds. The inside checker holds the sheet
+    /// (y -8..8).
     /// </summary>
     public static class CurlingScene
     {
@@ -97,7 +98,7 @@ namespace Host.Scenes
 
         private static void Zone(string name, OpponentZone.EZoneType type, Vector3 position)
         {
-            GameObject go = Box(name, "Untagged", position, new Vector2(10f, 3f)).gameObject;
+            GameObject go = Box(name, "Untagged", position, new Vector2(10f, 4f)).gameObject;
             GameObject danger = SceneKit.Object("DangerZone", go, typeof(SpriteRenderer));
             SpriteRenderer sprite = danger.GetComponent<SpriteRenderer>();
             sprite.sprite = SceneKit.Sprite();
