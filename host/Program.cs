@@ -19,7 +19,7 @@ namespace Host
             "  [--command OPEN_GAME|GAME_FINISHED] [--state WIN|LOSE|DRAW] [--opponent NAME]\n" +
             "  [--data empty|file|initial|fixed] [--share] [--extra] [--switch] [--game-switch]\n" +
             "  [--real-time] [--write-initial] [--write-coming] [--language NAME] [--script FILE]\n" +
-            "commands: frames N | wait SECONDS | mouse X Y | down [PATH] | up [PATH] | click PATH |\n" +
+            "commands: frames N | wait SECONDS | mouse X Y | down [PATH] | up [PATH] | click [PATH] |\n" +
             "  key NAME | place PATH X Y Z [RX RY RZ] | show [PATH] | quit";
 
         public static int Main(string[] args)
@@ -90,7 +90,7 @@ namespace Host
                         Engine.MouseUp(words.Length > 1 ? Target(words[1]) : null);
                         break;
                     case "click":
-                        GameObject target = Target(words[1]);
+                        GameObject target = words.Length > 1 ? Target(words[1]) : null;
                         Engine.MouseDown(target);
                         Engine.Frame();
                         Engine.MouseUp(target);
@@ -147,13 +147,20 @@ namespace Host
             }
         }
 
+        /// <summary>
+        /// Prints each child's name, active flag, position and child count, and for one with a
+        /// SpriteRenderer its sprite's name and its colour's alpha.
+        /// </summary>
         private static void ShowChildren(GameObject parent)
         {
             foreach (Transform child in parent.transform)
             {
                 Vector3 p = child.position;
-                Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0} active={1} position=({2:0.##}, {3:0.##}, {4:0.##}) children={5}",
-                    child.name, child.gameObject.activeSelf, p.x, p.y, p.z, child.childCount));
+                SpriteRenderer sprite = child.GetComponent<SpriteRenderer>();
+                Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0} active={1} position=({2:0.##}, {3:0.##}, {4:0.##}) children={5}{6}",
+                    child.name, child.gameObject.activeSelf, p.x, p.y, p.z, child.childCount,
+                    sprite == null ? "" : string.Format(CultureInfo.InvariantCulture, " sprite={0} alpha={1:0.##}",
+                        sprite.sprite == null ? "none" : sprite.sprite.name, sprite.color.a)));
             }
         }
 

@@ -66,25 +66,29 @@ namespace Tests
             return lane.GetChild(lane.childCount - 1).gameObject;
         }
 
-        private static void Touch(GameObject checker)
-        {
-            Engine.MouseDown(checker);
-            Engine.Frame();
-        }
-
-        private static void Release(GameObject checker, Vector3 world)
+        private static string Mouse(Vector3 world)
         {
             Vector3 screen = Camera.main.WorldToScreenPoint(world);
-            TestGame.Run(string.Format(CultureInfo.InvariantCulture, "mouse {0} {1}", screen.x, screen.y), "frames 1");
-            Engine.MouseUp(checker);
-            TestGame.Run("frames 20");
+            return string.Format(CultureInfo.InvariantCulture, "mouse {0} {1}", screen.x, screen.y);
+        }
+
+        /// <summary>
+        /// Presses the mouse where the checker is: the press reaches what lies under it.
+        /// </summary>
+        private static void Touch(GameObject checker)
+        {
+            TestGame.Run(Mouse(checker.transform.position), "down", "frames 1");
+        }
+
+        private static void Release(Vector3 world)
+        {
+            TestGame.Run(Mouse(world), "frames 1", "up", "frames 20");
         }
 
         private static void Drag(int from, int to)
         {
-            var checker = Top(Lane(from));
-            Touch(checker);
-            Release(checker, BackgammonScene.LanePosition(to));
+            Touch(Top(Lane(from)));
+            Release(BackgammonScene.LanePosition(to));
         }
 
         private static string Possible()
@@ -170,7 +174,7 @@ namespace Tests
             Touch(checker);
             Assert.Equal("3,8", Possible());
 
-            Release(checker, BackgammonScene.LanePosition(5));
+            Release(BackgammonScene.LanePosition(5));
             Assert.Same(Lane(0), checker.transform.parent);
             Assert.Equal(new[] { 3, 5, 8 }, Game.AvailableMoves);
 
@@ -190,7 +194,7 @@ namespace Tests
             var hit = Top(Game.HitLaneUser.transform);
             Touch(hit);
             Assert.Equal("0,2", Possible());
-            Release(hit, BackgammonScene.LanePosition(2));
+            Release(BackgammonScene.LanePosition(2));
 
             Assert.Equal(0, Game.HitLaneUser.transform.childCount);
             Assert.Equal(1, Game.HitLaneOpponent.transform.childCount);
@@ -253,7 +257,7 @@ namespace Tests
             Roll(1, 2);
             var checker = Top(Lane(23));
             Touch(checker);
-            Release(checker, Game.CollectLaneUser.transform.position);
+            Release(Game.CollectLaneUser.transform.position);
             Assert.Equal(15, Game.CollectLaneUser.transform.childCount);
             Assert.Equal(GameState.WinGame, Game.GetGameState());
             Assert.Contains("\"game_state\":\"win\"", TestGame.Log);

@@ -26,8 +26,9 @@ namespace Tests
         /// </summary>
         private static void Swipe(float pixels, int frames)
         {
-            TestGame.Run("mouse 540 960", "down Ball", "frames " + frames,
-                string.Format(CultureInfo.InvariantCulture, "mouse 540 {0}", 960 + pixels), "up Ball", "frames 1");
+            Vector3 ball = Camera.main.WorldToScreenPoint(Game.Ball.transform.position);
+            TestGame.Run(string.Format(CultureInfo.InvariantCulture, "mouse {0} {1}", ball.x, ball.y), "down", "frames " + frames,
+                string.Format(CultureInfo.InvariantCulture, "mouse {0} {1}", ball.x, ball.y + pixels), "up", "frames 1");
         }
 
         /// <summary>

@@ -55,14 +55,13 @@ namespace Tests
         }
 
         /// <summary>
-        /// Presses the waiting ball (the only one of its colour in these tests), drags the cursor
-        /// dy units from it for a frame and lets go; then waits for the balls to stop.
+        /// Presses the mouse on the waiting ball, drags the cursor dy units from it for a frame and
+        /// lets go; then waits for the balls to stop.
         /// </summary>
         private static void Shoot(float dy, float wait = 4f)
         {
-            GameObject ball = MainBall;
-            TestGame.Run(Mouse(ball.transform.position), "down " + ball.name, "frames 1",
-                Mouse(ball.transform.position + new Vector3(0f, dy, 0f)), "frames 1", "up " + ball.name,
+            Vector3 position = MainBall.transform.position;
+            TestGame.Run(Mouse(position), "down", "frames 1", Mouse(position + new Vector3(0f, dy, 0f)), "frames 1", "up",
                 "wait " + wait.ToString(CultureInfo.InvariantCulture));
         }
 
@@ -168,6 +167,21 @@ namespace Tests
             Assert.Equal("Shot the ball!", TextOf("Canvas/GameStateText"));
             Assert.Equal(4, Icons("Canvas/TopRight/GreenSlot"));
             Assert.Equal(4, Icons("Canvas/BottomLeft/YellowSlot"));
+        }
+
+        [Fact]
+        public void Replay_ThenMyNewBallIsShotBesideMyReplayedOne()
+        {
+            TestGame.Open("--game curling --creator 1 --turn 1 --data file",
+                "0,0,0,0,4,4*0,0,1|0,-5.5,0&0,-2,1&0,2.5,2%1,1,1|0,5.5,0&0,3,1&0,-2.5,2");
+            TestGame.Run("frames 10");
+            GameObject ball = MainBall;
+
+            Shoot(2f);
+
+            Assert.Equal(BallController.BallState.Dead, ball.GetComponent<BallController>().State);
+            Assert.True(ball.transform.position.y > -5f);
+            Assert.Contains("player_move", TestGame.Log);
         }
 
         [Fact]

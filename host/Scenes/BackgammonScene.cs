@@ -14,7 +14,8 @@ namespace Host.Scenes
     ///   points 0-11 along the top, x = -4.4 + 0.8 i, y = 3.5: screen (100 + 80 i, 1310);
     ///   points 12-23 along the bottom, x = 4.4 - 0.8 (i - 12), y = -3.5: screen (1940 - 80 i, 610);
     ///   the user's collect lane at (0, -7.5): screen (540, 210); the opponent's at (0, 7.5);
-    ///   the user's hit lane at (-1.2, 0), the opponent's at (1.2, 0), in the middle strip.
+    ///   the user's hit lane at (-1.2, 0), the opponent's at (1.2, 0), in the middle strip;
+    ///   the roll button at (3.1, 0): screen (850, 960), beside the dice under DiceHolder.
     /// Every holder of checkers has only checkers as children: helpers live beside them.
     /// </summary>
     public static class BackgammonScene
@@ -85,12 +86,13 @@ namespace Host.Scenes
             Sprite[] faces = new Sprite[6];
             for (int i = 0; i < 6; i++)
                 faces[i] = Engine.CreateSprite("Die" + (i + 1), Vector2.one);
-            GameObject die1 = Die("Die1", 1, new Vector3(2.7f, 0f, 0f), faces);
-            GameObject die2 = Die("Die2", 2, new Vector3(3.5f, 0f, 0f), faces);
-            GameObject opponentDie1 = Die("OpponentDie1", 1, new Vector3(-3.5f, 0f, 0f), faces);
-            GameObject opponentDie2 = Die("OpponentDie2", 2, new Vector3(-2.7f, 0f, 0f), faces);
+            GameObject diceHolder = SceneKit.Object("DiceHolder");
+            GameObject die1 = Die("Die1", 1, new Vector3(2.7f, 0f, 0f), faces, diceHolder);
+            GameObject die2 = Die("Die2", 2, new Vector3(3.5f, 0f, 0f), faces, diceHolder);
+            GameObject opponentDie1 = Die("OpponentDie1", 1, new Vector3(-3.5f, 0f, 0f), faces, diceHolder);
+            GameObject opponentDie2 = Die("OpponentDie2", 2, new Vector3(-2.7f, 0f, 0f), faces, diceHolder);
 
-            GameObject rollButton = SceneKit.Object("RollButton");
+            GameObject rollButton = SceneKit.Object("RollButton", null, typeof(BoxCollider2D));
             rollButton.transform.position = new Vector3(3.1f, 0f, -5f);
             RollButtonScript rollButtonScript = rollButton.AddComponent<RollButtonScript>();
             rollButtonScript.Die1Roller = die1.GetComponent<DieRoller>();
@@ -179,9 +181,9 @@ namespace Host.Scenes
             return lane;
         }
 
-        private static GameObject Die(string name, int dieNo, Vector3 position, Sprite[] faces)
+        private static GameObject Die(string name, int dieNo, Vector3 position, Sprite[] faces, GameObject holder)
         {
-            GameObject die = SceneKit.Object(name, null, typeof(SpriteRenderer));
+            GameObject die = SceneKit.Object(name, holder, typeof(SpriteRenderer));
             die.transform.position = position;
             die.transform.localScale = new Vector3(0.7f, 0.7f, 1f);
             DieRoller roller = die.AddComponent<DieRoller>();
@@ -193,11 +195,12 @@ namespace Host.Scenes
         }
 
         /// <summary>
-        /// A checker 0.7 units wide, in the local units of a point.
+        /// A checker 0.7 units wide, in the local units of a point, with the collider that takes
+        /// the user's touch.
         /// </summary>
         private static GameObject Checker(string name, string tag, GameColor color, GameObject holder)
         {
-            GameObject checker = SceneKit.Object(name, holder, typeof(SpriteRenderer));
+            GameObject checker = SceneKit.Object(name, holder, typeof(SpriteRenderer), typeof(CircleCollider2D));
             checker.tag = tag;
             checker.GetComponent<SpriteRenderer>().sprite = SceneKit.Sprite();
             checker.GetComponent<SpriteRenderer>().color = color == GameColor.White ? Color.white : Color.black;

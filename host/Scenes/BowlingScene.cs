@@ -8,9 +8,10 @@ namespace Host.Scenes
     /// The Bowling scene: what its scripts look up or bind. The lane runs along +z from the ball
     /// at (0, 0.11, 0); the ten pins stand in the usual triangle from z 17 (pin 0) to z 17.79
     /// (pins 6-9), and the pit (tag "box") lies behind them from z 18.1. The follow camera looks
-    /// down the lane from behind the ball, tilted down; the replay camera waits, inactive, past
-    /// the pins. The Canvas holds the two rows of frames (creator's, then the other player's),
-    /// the pin indices, the helpers, the banners and the result panels.
+    /// down the lane from behind the ball, tilted down, and shows the ball at screen (540, 638)
+    /// before each throw; the replay camera waits, inactive, past the pins. The Canvas holds the
+    /// two rows of frames (creator's, then the other player's), the pin indices, the helpers, the
+    /// banners and the result panels.
     /// </summary>
     public static class BowlingScene
     {

@@ -32,8 +32,9 @@ namespace UnityEngine.StandIn
         public static bool QuitRequested { get; internal set; }
 
         public static void MouseMove(Vector3 screenPos) => Core.MousePosition = new Vector3(screenPos.x, screenPos.y, 0f);
-        /// <summary>Presses button 0 (seen during the next frame); with a target also OnMouseDown /
-        /// OnPointerDown to it, and OnMouseDrag each later frame while held.</summary>
+        /// <summary>Presses button 0 (seen during the next frame); OnMouseDown / OnPointerDown go to
+        /// the target, or with none to the object under the mouse, and OnMouseDrag each later frame
+        /// while held.</summary>
         public static void MouseDown(GameObject target = null) => Core.MouseQueue.Enqueue((true, target));
         /// <summary>Releases button 0; OnMouseUp goes to the target, or to the pressed object when
         /// none is given; OnPointerUp too, and OnPointerClick when it is the pressed object.</summary>
@@ -942,7 +943,7 @@ namespace UnityEngine
                 var (down, target) = s_MouseEvent.Value;
                 if (down)
                 {
-                    s_PressTarget = target;
+                    s_PressTarget = target = target ?? ObjectUnderMouse();
                     if (!Object.Alive(target) || !target.activeInHierarchy) return;
                     SendToObject(target, "OnMouseDown");
                     PointerEvent<IPointerDownHandler>(target, h => h.OnPointerDown(NewPointerData()));
@@ -960,6 +961,46 @@ namespace UnityEngine
             }
             else if (MouseHeld && Object.Alive(s_PressTarget) && s_PressTarget.activeInHierarchy)
                 SendToObject(s_PressTarget, "OnMouseDrag");
+        }
+
+        // As Unity's mouse events: the object whose enabled collider (2D or 3D, triggers too) the
+        // main camera's ray through the mouse meets first; null when it meets none.
+        static GameObject ObjectUnderMouse()
+        {
+            var camera = Camera.main;
+            if (camera == null) return null;
+            Vector3 origin = camera.ScreenToWorldPoint(MousePosition), direction = camera.transform.forward;
+            GameObject nearest = null;
+            float best = float.PositiveInfinity;
+            foreach (var c in s_Components)
+            {
+                if (c.m_Destroyed || !c.m_GameObject.activeInHierarchy) continue;
+                Bounds b;
+                if (c is Collider2D a && a.enabled) b = a.bounds;
+                else if (c is Collider d && d.enabled) b = d.bounds;
+                else continue;
+                float near = float.NegativeInfinity, far = float.PositiveInfinity;
+                if (Slab(b.min.x, b.max.x, origin.x, direction.x, ref near, ref far) &&
+                    Slab(b.min.y, b.max.y, origin.y, direction.y, ref near, ref far) &&
+                    Slab(b.min.z, b.max.z, origin.z, direction.z, ref near, ref far) &&
+                    near >= 0f && near < best)
+                {
+                    best = near;
+                    nearest = c.m_GameObject;
+                }
+            }
+            return nearest;
+        }
+
+        // Narrows [near, far] to the part of the ray origin + t direction within [min, max] on one
+        // axis; false when nothing is left.
+        static bool Slab(float min, float max, float origin, float direction, ref float near, ref float far)
+        {
+            if (Math.Abs(direction) < 1e-6f) return origin >= min && origin <= max;
+            float t1 = (min - origin) / direction, t2 = (max - origin) / direction;
+            near = Math.Max(near, Math.Min(t1, t2));
+            far = Math.Min(far, Math.Max(t1, t2));
+            return near <= far;
         }
 
         static PointerEventData NewPointerData() =>
