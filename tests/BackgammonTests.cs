@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using Assets.Backgammon.Scripts;
 using Host.Scenes;
@@ -66,23 +65,17 @@ namespace Tests
             return lane.GetChild(lane.childCount - 1).gameObject;
         }
 
-        private static string Mouse(Vector3 world)
-        {
-            Vector3 screen = Camera.main.WorldToScreenPoint(world);
-            return string.Format(CultureInfo.InvariantCulture, "mouse {0} {1}", screen.x, screen.y);
-        }
-
         /// <summary>
         /// Presses the mouse where the checker is: the press reaches what lies under it.
         /// </summary>
         private static void Touch(GameObject checker)
         {
-            TestGame.Run(Mouse(checker.transform.position), "down", "frames 1");
+            TestGame.Run(TestGame.Mouse(checker.transform.position), "down", "frames 1");
         }
 
         private static void Release(Vector3 world)
         {
-            TestGame.Run(Mouse(world), "frames 1", "up", "frames 20");
+            TestGame.Run(TestGame.Mouse(world), "frames 1", "up", "frames 20");
         }
 
         private static void Drag(int from, int to)

@@ -61,14 +61,8 @@ namespace Tests
         private static void Shoot(float dy, float wait = 4f)
         {
             Vector3 position = MainBall.transform.position;
-            TestGame.Run(Mouse(position), "down", "frames 1", Mouse(position + new Vector3(0f, dy, 0f)), "frames 1", "up",
+            TestGame.Run(TestGame.Mouse(position), "down", "frames 1", TestGame.Mouse(position + new Vector3(0f, dy, 0f)), "frames 1", "up",
                 "wait " + wait.ToString(CultureInfo.InvariantCulture));
-        }
-
-        private static string Mouse(Vector3 world)
-        {
-            Vector3 screen = Camera.main.WorldToScreenPoint(world);
-            return string.Format(CultureInfo.InvariantCulture, "mouse {0} {1}", screen.x, screen.y);
         }
 
         #region Jobs

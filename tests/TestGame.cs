@@ -1,6 +1,8 @@
 using System;
+using System.Globalization;
 using System.IO;
 using Host;
+using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
@@ -44,6 +46,15 @@ namespace Tests
             foreach (string command in commands)
                 running = Program.Execute(command);
             return running;
+        }
+
+        /// <summary>
+        /// The host command that moves the mouse to where the main camera shows a world point.
+        /// </summary>
+        public static string Mouse(Vector3 world)
+        {
+            Vector3 screen = Camera.main.WorldToScreenPoint(world);
+            return string.Format(CultureInfo.InvariantCulture, "mouse {0} {1}", screen.x, screen.y);
         }
 
         public static string DataFile
