@@ -272,6 +272,15 @@ namespace Tests
         }
 
         [Fact]
+        public void GameFinishedWithNoLastTurnShowsTheResult()
+        {
+            New("--creator 1 --turn 1 --command GAME_FINISHED --state WIN --data empty");
+            TestGame.Run("wait 1");
+            Assert.Equal(GameState.WinGame, Game.GetGameState());
+            Assert.True(Engine.Find("Canvas/WinLosePanel/WinPanel").activeInHierarchy);
+        }
+
+        [Fact]
         public void PlayAgainStartsAFreshBoardAsWhiteAndSendsAPlayAgainMove()
         {
             PlayFirstTurn();

@@ -45,17 +45,34 @@ namespace Tests
             Assert.Equal(2, CheckersOnBoard());
         }
 
-        [Fact]
-        public void GameFinishedMessageReachesTheRunningGame()
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void GameFinishedMessageReachesTheRunningGame(bool withLastTurn)
         {
             TestGame.Open("--game backgammon --creator 1 --turn 1 --data empty");
             Assert.Equal(30, CheckersOnBoard());
 
-            PhoneSends(JavaEmulator.CommandEnum.GAME_FINISHED, JavaEmulator.GameStateEnum.LOSE, OpponentTurn());
+            PhoneSends(JavaEmulator.CommandEnum.GAME_FINISHED, JavaEmulator.GameStateEnum.LOSE, withLastTurn ? OpponentTurn() : "");
             TestGame.Run("wait 1.5");
 
             Assert.True(Engine.Find("Canvas/WinLosePanel/LosePanel").activeInHierarchy);
             Assert.False(Engine.Find("Canvas/WinLosePanel/WinPanel").activeInHierarchy);
+        }
+
+        [Fact]
+        public void TurnWithNoDataPutsTheRunningBoardBackToTheOpeningLayout()
+        {
+            TestGame.Open("--game backgammon --creator 1 --turn 1 --data file", OpponentTurn());
+            TestGame.Run("wait 1");
+            Assert.Equal(2, CheckersOnBoard());
+
+            PhoneSends(JavaEmulator.CommandEnum.OPEN_GAME, JavaEmulator.GameStateEnum.WIN, "");
+            TestGame.Run("wait 1");
+
+            Assert.Equal(30, CheckersOnBoard());
+            Assert.Equal(GameState.MyTurn, GameEngine.Instance.GetGameState());
+            Assert.True(GameEngine.Instance.RollButtonDice.activeInHierarchy);
         }
 
         [Fact]

@@ -126,7 +126,7 @@ namespace Assets.Backgammon.Scripts
             // creates from the received layout.
             InitializeBoard(_receivedTurnInfo);
 
-            if (_receivedTurnInfo != null)
+            if (_receivedTurnInfo != null || _gameFinished)
             {
                 // The replay phase is chosen by whose turn comes next. When it ends, MyReplay
                 // moves to WaitForOpponent and any other phase moves to MyTurn.
@@ -217,8 +217,16 @@ namespace Assets.Backgammon.Scripts
                 return;
             }
 
-            // Before Start has run, the data is only stored here; Start picks it up.
-            if (_gameOpened)
+            // Before Start has run, the data is only stored here; Start picks it up. With no prior
+            // turn, the running board goes back to the opening layout, as Start lays it out.
+            if (_gameOpened && _receivedTurnInfo == null)
+            {
+                var userColor = UserColor;
+                Restart();
+                UserColor = userColor;
+                _shouldPlayAgain = false;
+            }
+            else if (_gameOpened)
             {
                 StartCoroutine(WaitForReplay(UnityJavaBridge.GameState.Draw));
             }
@@ -272,6 +280,12 @@ namespace Assets.Backgammon.Scripts
         private IEnumerator ShowMovesCoroutine(UnityJavaBridge.GameState endState)
         {
             _replayInProgress = true;
+            // A finished game may come with no last turn: nothing is replayed, the result is
+            // still shown.
+            if (_receivedTurnInfo == null)
+            {
+                _receivedTurnInfo = new TurnInfo();
+            }
             // The dice are shown on the side that rolled: when it is now the user's turn, the
             // opponent made the received turn.
             if (_turnMine)
@@ -595,9 +609,13 @@ namespace Assets.Backgammon.Scripts
                     SaveBoard();
                     // With every entry point blocked the turn is skipped. Dice 1-1 are recorded
                     // and the turn is sent at once. _gameState is set first so the WaitForOpponent
-                    // case sees MyTurn and actually sends.
+                    // case sees MyTurn and actually sends; a replay left here is reported first.
                     if (IsDoorsClosed())
                     {
+                        if (_gameState == GameState.MyReplay || _gameState == GameState.OpponentReplay)
+                        {
+                            ReplayFinished();
+                        }
                         _gameState = gameState;
                         MyTurnInfo.Dice[0] = 1;
                         MyTurnInfo.Dice[1] = 1;
