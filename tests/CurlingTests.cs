@@ -55,13 +55,13 @@ namespace Tests
         }
 
         /// <summary>
-        /// Presses the mouse on the waiting ball, drags the cursor dy units from it for a frame and
+        /// Presses the mouse on the waiting ball, drags the cursor (dx, dy) units from it for a frame and
         /// lets go; then waits for the balls to stop.
         /// </summary>
-        private static void Shoot(float dy, float wait = 4f)
+        private static void Shoot(float dy, float wait = 4f, float dx = 0f)
         {
             Vector3 position = MainBall.transform.position;
-            TestGame.Run(TestGame.Mouse(position), "down", "frames 1", TestGame.Mouse(position + new Vector3(0f, dy, 0f)), "frames 1", "up",
+            TestGame.Run(TestGame.Mouse(position), "down", "frames 1", TestGame.Mouse(position + new Vector3(dx, dy, 0f)), "frames 1", "up",
                 "wait " + wait.ToString(CultureInfo.InvariantCulture));
         }
 
@@ -93,6 +93,22 @@ namespace Tests
 
             Assert.Equal(state, ball.GetComponent<BallController>().State);
             Assert.Equal(locked, TestGame.Log.Contains("lock_user"));
+        }
+
+        [Fact]
+        public void Shoot_StoppingInsideItsStartZoneIsPutBackForAnotherTry()
+        {
+            TestGame.Open("--game curling --creator 1 --turn 1 --data empty");
+            GameObject ball = MainBall;
+
+            // Sideways, it comes to rest at x 4.97: still overlapping the zone it started in.
+            Shoot(0f, 0.5f, 1.15f);
+            Assert.Equal(BallController.BallState.Fired, ball.GetComponent<BallController>().State);
+            TestGame.Run("wait 4");
+
+            Assert.Equal(BallController.BallState.Idle, ball.GetComponent<BallController>().State);
+            Assert.Equal(new Vector3(0f, -5.5f, -0.5f), ball.transform.position);
+            Assert.Null(TestGame.DataFile);
         }
 
         [Fact]
@@ -176,6 +192,54 @@ namespace Tests
             Assert.Equal(BallController.BallState.Dead, ball.GetComponent<BallController>().State);
             Assert.True(ball.transform.position.y > -5f);
             Assert.Contains("player_move", TestGame.Log);
+        }
+
+        [Fact]
+        public void Replay_RecordWithNoBallsGivesTheTurnToWhoeverIsNext()
+        {
+            TestGame.Open("--game curling --creator 0 --turn 1 --data file", "0,0,0,0,4,5*");
+
+            Assert.Contains("replay_finished", TestGame.Log);
+            Assert.Equal(BallController.TAG_BALL_YELLOW, MainBall.tag);
+            Assert.Equal("Shot the ball!", TextOf("Canvas/GameStateText"));
+        }
+
+        [Fact]
+        public void Replay_BallSizesReadAndWrittenWithAPointWhateverTheDeviceCulture()
+        {
+            CultureInfo device = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                TestGame.Open("--game curling --creator 1 --turn 1 --data file",
+                    "0,0,0,0,4,4*0,0,0.6|0,-5.5,0&0,-2,1&0,2.5,2%1,1,1|0,5.5,0&0,3,1&0,-2.5,2");
+                Assert.Equal(0.6f, Balls[0].GetComponent<BallController>().Scale);
+                TestGame.Run("frames 10");
+                Shoot(2f);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = device;
+            }
+
+            Assert.Contains("%2,0,0.6|", TestGame.DataFile);
+        }
+
+        [Fact]
+        public void End_ABaseScoreStillFlyingCountsOnce()
+        {
+            // Yellow, the player here, has its last ball; green's replayed ball rests in the yellow
+            // zone (the yellow point it made) while yellow's still slides, so that point flies in.
+            string yellowSliding = "1,1,1|" + string.Join("&", Array.ConvertAll(new int[15], i => "2,5.5," + i));
+            TestGame.Open("--game curling --creator 0 --turn 1 --data file", "0,0,0,1,0,1*" + yellowSliding + "%0,0,1|0,-5.5,0&0,0,1&0,6,2");
+            TestGame.Run("wait 2");
+            Assert.Equal(1, Controller.BaseScoreYellow);
+
+            // Into the green zone: a green point, still flying when the game ends.
+            Shoot(-2.6f);
+
+            Assert.Contains("\"game_state\":\"draw\"", TestGame.Log);
+            Assert.Equal("1 - 1", TextOf("Canvas/WinLosePanel/DrawPanel/Score"));
         }
 
         [Fact]

@@ -176,7 +176,8 @@ namespace Assets.Curling.Scripts.Controllers {
             setBallState(BallState.Fired);
             collider.radius = colliderRadiusBuffer;
             collider.isTrigger = false;
-            isValidShot = true;
+            // Valid only once the ball has left a trigger other than the inside checker.
+            isValidShot = false;
             rigidbody.velocity *= velocityCoefFormula(Scale);
             gameControllerScript.LockUser();
         }

@@ -163,14 +163,14 @@ namespace Assets.Curling.Scripts.Controllers {
                     yellowBallsQueue.RemoveAt(0);
                 }
 
-                // Ball records are split by '%', each in the form "id,color,scale|recording". A
-                // header with no '*' fails here.
-                string[] ballsDatas = data.Split(new[] {'*'})[1].Split(new[] {'%'});
+                // Ball records are split by '%', each in the form "id,color,scale|recording"; a
+                // record with no balls ends at '*'. A header with no '*' fails here.
+                string[] ballsDatas = data.Split(new[] {'*'})[1].Split(new[] {'%'}, System.StringSplitOptions.RemoveEmptyEntries);
                 foreach (string ballData in ballsDatas) {
                     var splittedData = ballData.Split(new[] {'|'});
                     int id = int.Parse(splittedData[0].Split(new[] {','})[0]);
                     BallController.BallType color = (BallController.BallType) int.Parse(splittedData[0].Split(new[] {','})[1]);
-                    float scale = float.Parse(splittedData[0].Split(new[] {','})[2]);
+                    float scale = float.Parse(splittedData[0].Split(new[] {','})[2], System.Globalization.CultureInfo.InvariantCulture);
                     string ballRecorder = splittedData[1];
                     if (color == BallController.BallType.Green) {
                         _playerTurn = PlayerTurn.Green;
@@ -183,6 +183,12 @@ namespace Assets.Curling.Scripts.Controllers {
                     // loop _playerTurn is opposite to the colour of the last replayed ball.
                     _playerTurn = _playerTurn == PlayerTurn.Green ? PlayerTurn.Yellow : PlayerTurn.Green;
                     currentTurn++;
+                }
+                // With no ball to replay, nothing stops: the replay ends here, and the turn goes to
+                // the colour that has thrown fewer balls (green on a tie, as green starts).
+                if (ballsDatas.Length == 0) {
+                    _playerTurn = greenBallsQueue.Count < yellowBallsQueue.Count ? PlayerTurn.Yellow : PlayerTurn.Green;
+                    OnBallStopped(null);
                 }
                 data = null;
             }
@@ -212,11 +218,15 @@ namespace Assets.Curling.Scripts.Controllers {
                     }
                 }
             }
+            // Only the shown total takes them: _greenPoints and _yellowPoints stay the live points,
+            // as the totals at the end add the new base scores themselves.
+            int shownGreen = _greenPoints + BaseScoreGreen;
+            int shownYellow = _yellowPoints + BaseScoreYellow;
             if (_addBaseScores) {
-                _greenPoints += NewBaseScoreGreen;
-                _yellowPoints += NewBaseScoreYellow;
+                shownGreen += NewBaseScoreGreen;
+                shownYellow += NewBaseScoreYellow;
             }
-            _uiControllerScript.UpdateScores(_greenPoints + BaseScoreGreen, _yellowPoints + BaseScoreYellow);
+            _uiControllerScript.UpdateScores(shownGreen, shownYellow);
         }
 
         public void RemoveBallFromScreen(GameObject ball) {
@@ -254,7 +264,7 @@ namespace Assets.Curling.Scripts.Controllers {
                     break;
                 }
             }
-            if (_nextState == GameState.DrawGame || _nextState == GameState.WinGame || _nextState == GameState.LostGame) {
+            if (allStopped && (_nextState == GameState.DrawGame || _nextState == GameState.WinGame || _nextState == GameState.LostGame)) {
                 ChangeGameState(_nextState);
             }
             else if (allStopped) {
@@ -310,7 +320,7 @@ namespace Assets.Curling.Scripts.Controllers {
                 }
             }
             // Balls hidden during playback are destroyed only here, after they have stopped.
-            if (ball.gameObject.GetComponent<RecorderController>().WillBeDeleted) {
+            if (ball != null && ball.gameObject.GetComponent<RecorderController>().WillBeDeleted) {
                 ball.gameObject.GetComponent<RecorderController>().DestroySelf();
             }
         }
@@ -469,6 +479,9 @@ namespace Assets.Curling.Scripts.Controllers {
             if (_isGameOpen) {
                 Restart();
             }
+            // The result is shown once the replayed balls stop.
+            _nextState = state == UnityJavaBridge.GameState.Win ? GameState.WinGame
+                : (state == UnityJavaBridge.GameState.Lose ? GameState.LostGame : GameState.DrawGame);
             startGame();
         }
 

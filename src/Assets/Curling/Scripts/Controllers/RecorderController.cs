@@ -134,7 +134,7 @@ namespace Assets.Curling.Scripts.Controllers
         public override string ToString()
         {
             var builder = new StringBuilder();
-            builder.Append(ballControllerScript.Id + "," + (int)ballControllerScript.BType + "," + ballControllerScript.Scale + "|");
+            builder.Append(ballControllerScript.Id + "," + (int)ballControllerScript.BType + "," + ballControllerScript.Scale.ToString(System.Globalization.CultureInfo.InvariantCulture) + "|");
             foreach (var item in list)
             {
                 builder.Append(item.ToString()).Append("&");
