@@ -171,6 +171,22 @@ namespace Tests
         }
 
         [Fact]
+        public void ABlockLostAfterItsReplayLeavesTheOthersReplaying()
+        {
+            // Before the O block's 30 samples, an I block (type 0) is replayed in 3.
+            TestGame.Open("--game jengatrix --turn 0 --data file", "2:-2,-6.5,0,1,100,0;-2,-6.5,0,1,101,0;-2,-6.5,0,1,102,0|" + Record);
+            TestGame.Run("frames 6");
+            GameObject done = Engine.Roots.Single(go => go.GetComponent<Block>() != null);
+
+            TestGame.Run("place " + done.name + " 0 -12 0", "frames 2");
+
+            Assert.True(done == null);
+            Assert.Equal(GameState.Replay, State);
+            FramesUntilStateLeaves(GameState.Replay);
+            Assert.Equal(-6.5f, Engine.Roots.Single(go => go.GetComponent<Block>() != null).transform.position.y, 2);
+        }
+
+        [Fact]
         public void NewMoveWhileWaitingReplaysAndGivesMyTurn()
         {
             TestGame.Open("--game jengatrix --turn 0 --data empty");

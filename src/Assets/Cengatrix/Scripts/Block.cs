@@ -269,8 +269,9 @@ namespace Assets.Cengatrix.Scripts
             if (col.gameObject.tag != "T_Block" && col.gameObject.tag != "T_Floor")
                 return;
 
-            // Make active block null.
-            BlockSpawner.Instance.ActiveBlock = null;
+            // Make active block null when it is this one that lands.
+            if (_active)
+                BlockSpawner.Instance.ActiveBlock = null;
 
             // Sync situation
             if (!_active && !_inList)

@@ -61,8 +61,9 @@ namespace Assets.Cengatrix.Scripts
             // Clear from scene list
             GameEngine.Instance.RemoveGOFromScene(gameObject);
 
-            // Decrease count of replaying gos
-            PlaybackHandler.Instance.DecreaseReplayingGOCount();
+            // Decrease count of replaying gos, unless Update did so when the replay finished
+            if (!_finished)
+                PlaybackHandler.Instance.DecreaseReplayingGOCount();
         }
 
         // Update is called once per frame

@@ -364,8 +364,8 @@ namespace Assets.Cengatrix.Scripts
         }
 
         /// <summary>
-        /// Passive entries are removed with their objects, while _gameObjectsOnScene keeps the
-        /// destroyed references.
+        /// Passive entries are removed here; each block takes itself off _gameObjectsOnScene in
+        /// its OnDestroy.
         /// </summary>
         public void DestroyInGameObjects()
         {

@@ -20,11 +20,11 @@ namespace Assets.Cengatrix.Scripts
 
         void OnTriggerEnter2D(Collider2D other)
         {
-            BlockReplay blockReplay = other.gameObject.GetComponent<BlockReplay>();
             Block block = other.gameObject.GetComponent<Block>();
 
-            // Replay-only blocks are removed without affecting the game state.
-            if (blockReplay && !block)
+            // Replay-only blocks, and anything else that is no block, are removed without
+            // affecting the game state.
+            if (!block)
             {
                 Destroy(other.gameObject);
                 return;
