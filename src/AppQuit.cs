@@ -20,18 +20,18 @@ public class AppQuit : MonoBehaviour {
 
 	public void Quit()
 	{
-		_unityJavaBridgeScript.QuitGame();
+		if (_unityJavaBridgeScript != null)
+			_unityJavaBridgeScript.QuitGame();
 	}
 
 
 	/// <summary>
-	/// Finds the bridge by name; if that object is absent Find returns null and GetComponent
-	/// throws.
+	/// Finds the bridge by name; null while that object is absent.
 	/// </summary>
 	private UnityJavaBridge GetUnityJavaBridge()
 	{
 		GameObject unityJavaBridge = GameObject.Find("UnityJavaBridge");
-		UnityJavaBridge unityJavaBridgeScript = unityJavaBridge.GetComponent<UnityJavaBridge>();
+		UnityJavaBridge unityJavaBridgeScript = unityJavaBridge == null ? null : unityJavaBridge.GetComponent<UnityJavaBridge>();
 		return unityJavaBridgeScript;
 	}
 }

@@ -23,10 +23,11 @@ public class FadeInAndOut : MonoBehaviour
 
     public void StartFade() {
         // Guards against starting a second coroutine. OpponentZone calls StartFade on every
-        // trigger-stay step.
+        // trigger-stay step; a cycle still finishing after StopFade gives way to the new one.
         if (!_continueFade)
         {
             _continueFade = true;
+            StopAllCoroutines();
             StartCoroutine(Fade());
         }
     }

@@ -67,7 +67,8 @@ namespace Assets.Bowling.Scripts
             var dir = endPos - _startPos;
             dir.z = dir.magnitude;
             dir /= (Time.time - _startTime);
-            // Both points share the same z here, so this check compares equal depths.
+            // The camera looks down the lane, so a swipe up the screen moves the world point along
+            // z; a tap or a sideways swipe hardly does, and is dropped.
             if (Math.Abs(_startPos.z-endPos.z)<0.1)
             {
                 return;

@@ -264,7 +264,9 @@ namespace Assets.Bowling.Scripts
                 else if (SecondThrow == -1)
                 {
                     SecondThrow = downPins;
-                    if (SecondThrow == 10)
+                    // Ten after a first-throw strike is a strike on the new rack; after a 0 it
+                    // is a spare.
+                    if (FirstThrow == 10 && SecondThrow == 10)
                     {
                         SecondThrowText.text = "X";
                     }
