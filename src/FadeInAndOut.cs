@@ -34,7 +34,8 @@ public class FadeInAndOut : MonoBehaviour
 
     public IEnumerator Fade()
     {
-        // StopFade is seen only here, so a running cycle always finishes back at alpha 0.
+        // StopFade is seen only here, so a running cycle finishes back at alpha 0, unless
+        // StartFade starts a new one first.
         while (_continueFade) {
             float time = 0f;
             // For example, Duration 2 gives 1 s of fading in and 1 s of fading out. With Duration
