@@ -204,10 +204,9 @@ namespace Assets.Backgammon.Scripts
                 _receivedTurnInfo = JsonUtility.FromJson<TurnInfo>(data);
             }
 
-            // The creator flag picks the color: when creator is 1 the user gets enum value 2,
-            // otherwise 1.
-            UserColor = (GameColor)(message.creator == 1 ? 2 : 1);
-            _turnMine = (turn == 1);
+            // The creator flag picks the color: the creator plays White, the other player Black.
+            UserColor = message.creator == 1 ? GameColor.White : GameColor.Black;
+            _turnMine = (turn == UnityJavaBridge.TAG_TURN_MY_TURN);
 
             if (message.command == UnityJavaBridge.TAG_COMMAND_GAME_FINISHED)
             {
@@ -848,16 +847,16 @@ namespace Assets.Backgammon.Scripts
                         var target = AvailableMoves[i] + checkerLaneNo;
                         if (target > 24)
                         {
-                            var flag = false;
+                            var checkerBehind = false;
                             for (var j = 18; j < checkerLaneNo; j++)
                             {
                                 if (Lanes.transform.GetChild(j).GetComponent<LaneController>().LaneColor == UserColor &&
                                     Lanes.transform.GetChild(j).transform.childCount > 0)
                                 {
-                                    flag = true;
+                                    checkerBehind = true;
                                 }
                             }
-                            if (!flag)
+                            if (!checkerBehind)
                             {
                                 CollectLaneUser.GetComponent<CollectLaneController>().SetSpriteState(LaneController.SpriteState.Possible);
                             }
@@ -910,29 +909,29 @@ namespace Assets.Backgammon.Scripts
                 }
             }
 
-            // Intermediate steps are not checked lane by lane. Instead, flagT lets one blocked
-            // target be passed once before stopping. flagV records a blot target so the third
-            // entry, the combined move, is not shown after it. With doubles, any blot or block
-            // stops the list because the multiples build on each other.
-            var flagT = false;
-            var flagV = false;
-            foreach (var posibleLane in PossibleLanes)
+            // Intermediate steps are not checked lane by lane. Instead, blockedOnce lets one
+            // blocked target be passed once before stopping. blotFound records a blot target so the
+            // third entry, the combined move, is not shown after it. With doubles, any blot or
+            // block stops the list because the multiples build on each other.
+            var blockedOnce = false;
+            var blotFound = false;
+            foreach (var possibleLane in PossibleLanes)
             {
-                if (flagV && PossibleLanes.IndexOf(posibleLane) == 2)
+                if (blotFound && PossibleLanes.IndexOf(possibleLane) == 2)
                 {
                     break;
                 }
                 // A target can be used when it is the user's color or Gray (taken here as an empty
                 // lane). A single opposing checker can be hit; two or more block it.
-                if (Lanes.transform.GetChild(posibleLane).GetComponent<LaneController>().LaneColor.Equals(UserColor) ||
-                    Lanes.transform.GetChild(posibleLane).GetComponent<LaneController>().LaneColor.Equals(GameColor.Gray))
+                if (Lanes.transform.GetChild(possibleLane).GetComponent<LaneController>().LaneColor.Equals(UserColor) ||
+                    Lanes.transform.GetChild(possibleLane).GetComponent<LaneController>().LaneColor.Equals(GameColor.Gray))
                 {
-                    Lanes.transform.GetChild(posibleLane).GetComponent<LaneController>().SetLaneSprite(LaneController.SpriteState.Possible);
+                    Lanes.transform.GetChild(possibleLane).GetComponent<LaneController>().SetLaneSprite(LaneController.SpriteState.Possible);
                 }
-                else if (Lanes.transform.GetChild(posibleLane).childCount == 1)
+                else if (Lanes.transform.GetChild(possibleLane).childCount == 1)
                 {
-                    flagV = true;
-                    Lanes.transform.GetChild(posibleLane).GetComponent<LaneController>().SetLaneSprite(LaneController.SpriteState.Possible);
+                    blotFound = true;
+                    Lanes.transform.GetChild(possibleLane).GetComponent<LaneController>().SetLaneSprite(LaneController.SpriteState.Possible);
                     if (_isDouble)
                     {
                         break;
@@ -944,9 +943,9 @@ namespace Assets.Backgammon.Scripts
                     {
                         break;
                     }
-                    if (!flagT)
+                    if (!blockedOnce)
                     {
-                        flagT = true;
+                        blockedOnce = true;
                     }
                     else
                     {
@@ -1280,16 +1279,16 @@ namespace Assets.Backgammon.Scripts
                         var target = AvailableMoves[i] + checkerLaneNo;
                         if (target > 24)
                         {
-                            var flag = false;
+                            var checkerBehind = false;
                             for (var j = 18; j < checkerLaneNo; j++)
                             {
                                 if (Lanes.transform.GetChild(j).GetComponent<LaneController>().LaneColor == UserColor &&
                                     Lanes.transform.GetChild(j).transform.childCount > 0)
                                 {
-                                    flag = true;
+                                    checkerBehind = true;
                                 }
                             }
-                            if (!flag)
+                            if (!checkerBehind)
                             {
                                 return true;
                             }
@@ -1338,9 +1337,9 @@ namespace Assets.Backgammon.Scripts
                 }
             }
 
-            // Mirrors the flagT rule in ShowPossibleHelpers: at most two blocked targets are tried
-            // for a normal roll and one for doubles.
-            var flag2 = false;
+            // Mirrors the blockedOnce rule in ShowPossibleHelpers: at most two blocked targets are
+            // tried for a normal roll and one for doubles.
+            var blockedOnce = false;
             foreach (var available in AvailableMoveChecker)
             {
                 if (Lanes.transform.GetChild(available).GetComponent<LaneController>().LaneColor.Equals(UserColor) ||
@@ -1356,9 +1355,9 @@ namespace Assets.Backgammon.Scripts
                 {
                     break;
                 }
-                if (!flag2)
+                if (!blockedOnce)
                 {
-                    flag2 = true;
+                    blockedOnce = true;
                 }
                 else
                 {

@@ -95,7 +95,7 @@ namespace Assets.Backgammon.Scripts
             // Overlap per checker so the stack never exceeds the point height. Example: height 1,
             // checker 0.25, 6 checkers gives (1.5 - 1) / 5 = 0.1, so steps of 0.15. The divisor is
             // kept at 1 for a single checker to avoid dividing by zero.
-            var fix = Mathf.Max(0, childHeight * transform.childCount - _laneHeight) / (transform.childCount == 1 ? 1 : transform.childCount - 1);
+            var overlap = Mathf.Max(0, childHeight * transform.childCount - _laneHeight) / (transform.childCount == 1 ? 1 : transform.childCount - 1);
             foreach (Transform child in transform)
             {
                 if (LaneNo < 12)
@@ -103,20 +103,20 @@ namespace Assets.Backgammon.Scripts
                     // Y is divided by the point height, giving a value relative to the point; z
                     // grows more negative per checker so later ones draw on top.
                     child.GetComponent<CheckerController>().Move(new Vector3(0,
-                        ((_laneHeight / 2) - (i * (childHeight - fix)) - (childHeight / 2)) / _laneHeight,
+                        ((_laneHeight / 2) - (i * (childHeight - overlap)) - (childHeight / 2)) / _laneHeight,
                         -1 * (i + 2)), time);
                 }
                 else
                 {
                     child.GetComponent<CheckerController>().Move(new Vector3(0,
-                        ((-1 * _laneHeight / 2) + (i * (childHeight - fix)) + (childHeight / 2)) / _laneHeight,
+                        ((-1 * _laneHeight / 2) + (i * (childHeight - overlap)) + (childHeight / 2)) / _laneHeight,
                         -1 * (i + 2)), time);
                 }
                 i++;
             }
         }
 
-        public  LaneController.SpriteState GetSpriteState()
+        public SpriteState GetSpriteState()
         {
             return _spriteState;
         }

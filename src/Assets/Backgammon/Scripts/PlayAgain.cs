@@ -31,7 +31,7 @@ namespace Assets.Backgammon.Scripts
         {
             _unityJavaBridgeScript.initMessage.data = null;
             _unityJavaBridgeScript.initMessage.creator = 1;
-            _unityJavaBridgeScript.initMessage.turn = 1;
+            _unityJavaBridgeScript.initMessage.turn = UnityJavaBridge.TAG_TURN_MY_TURN;
             GameEngine.Instance.Restart();
         }
     }
