@@ -27,7 +27,7 @@ public class PlayAgainBowling : MonoBehaviour {
 	{
 		_unityJavaBridgeScript.initMessage.data = null;
 		_unityJavaBridgeScript.initMessage.creator = 1;
-		_unityJavaBridgeScript.initMessage.turn = 1;
+		_unityJavaBridgeScript.initMessage.turn = UnityJavaBridge.TAG_TURN_MY_TURN;
 		GameEngine.Instance.Restart();
 	}
 }

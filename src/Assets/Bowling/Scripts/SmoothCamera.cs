@@ -65,16 +65,14 @@ namespace Assets.Bowling.Scripts
         {
             if (GameEngine.Instance.CameraFollow)
             {
-                // Computed but not used by the lerps, so Speed has no effect on motion here.
-                float interpVelocity = Speed * Time.deltaTime;
-
-                Vector3 posNoZ = transform.position;
+                // Speed has no effect on motion here: the lerps use a fixed 0.1.
+                Vector3 newPosition = transform.position;
                     
-                Vector3 targetDirection = (Target.position + _delta);
+                Vector3 targetPosition = (Target.position + _delta);
 
-                posNoZ.x = Mathf.Lerp(transform.position.x, targetDirection.x, 0.1f);
-                posNoZ.y = Mathf.Lerp(transform.position.y, targetDirection.y, 0.1f);
-                posNoZ.z = Mathf.Lerp(transform.position.z, targetDirection.z, 0.1f);
+                newPosition.x = Mathf.Lerp(transform.position.x, targetPosition.x, 0.1f);
+                newPosition.y = Mathf.Lerp(transform.position.y, targetPosition.y, 0.1f);
+                newPosition.z = Mathf.Lerp(transform.position.z, targetPosition.z, 0.1f);
 
                 // While recording, the x component is shaved each step, tilting the camera a
                 // little more every frame.
@@ -84,7 +82,7 @@ namespace Assets.Bowling.Scripts
                                                         transform.rotation.z, 
                                                         transform.rotation.w);
 
-                transform.position = posNoZ;
+                transform.position = newPosition;
             }
         }
 
