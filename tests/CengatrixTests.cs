@@ -119,7 +119,7 @@ namespace Tests
             // The last sample is where the block came to rest.
             BlockData last = BlockData.fromString(TestGame.DataFile.Split(';').Last());
             Assert.Equal(block.transform.position.y, last.Y, 1);
-            Assert.Equal(block.BlockType, last.T);
+            Assert.Equal(block.BlockType, last.BlockType);
         }
 
         [Fact]
@@ -263,8 +263,8 @@ namespace Tests
             Assert.Equal(1f, read.X);
             Assert.Equal(2.5f, read.Y);
             Assert.Equal(0.71f, read.W);
-            Assert.Equal(42, read.F);
-            Assert.Equal(BlockType.TBlock, read.T);
+            Assert.Equal(42, read.FrameCount);
+            Assert.Equal(BlockType.TBlock, read.BlockType);
             Assert.Equal(payload, read.toString());
         }
 

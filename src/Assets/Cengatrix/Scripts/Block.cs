@@ -165,7 +165,7 @@ namespace Assets.Cengatrix.Scripts
                 // start.
                 var offset = (worldCoords - _mouseStartWorldCoord + (_blockStartWorldCoord - _mouseStartWorldCoord));
                 var newPosWorld = (_mouseStartWorldCoord + offset);
-                _destination = (Vector2)(newPosWorld);
+                _destination = newPosWorld;
 
                 _mouseDelta = Input.mousePosition - _mouseStartScreenCoord;
 
@@ -280,10 +280,8 @@ namespace Assets.Cengatrix.Scripts
                 _inList = true;
             }
 
-            // This is the block itself, not the one hit; the rest runs only the first time it
-            // lands while active.
-            Block col_block = GetComponent<Block>();
-            if (!col_block.IsActive())
+            // The rest runs only the first time this block lands while active.
+            if (!IsActive())
                 return;
 
             SoundHandler.Instance.PlayBlockTouchSound();
@@ -293,7 +291,7 @@ namespace Assets.Cengatrix.Scripts
             foreach (ContactPoint2D point in col.contacts)
                 Instantiate(collisionEffect, point.point, Quaternion.identity);
 
-            col_block.Deactivate(true);
+            Deactivate(true);
             // Landing frees held passive blocks and stops this one at once.
             GameEngine.Instance.UnHoldPassiveGOs();
             _rb.velocity = Vector2.zero;

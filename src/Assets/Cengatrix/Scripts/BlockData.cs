@@ -14,9 +14,9 @@ namespace Assets.Cengatrix.Scripts
         int roundY;
         int roundZ;
         int roundW;
-        public int F;
+        public int FrameCount;
 
-        public BlockType T;
+        public BlockType BlockType;
 
         public BlockData(float x, float y, float z, float w, int frameCount, BlockType blockType)
         {
@@ -24,8 +24,8 @@ namespace Assets.Cengatrix.Scripts
             Y = y;
             Z = z;
             W = w;
-            F = frameCount;
-            T = blockType;
+            FrameCount = frameCount;
+            BlockType = blockType;
         }
 
         // Serializer
@@ -52,10 +52,10 @@ namespace Assets.Cengatrix.Scripts
             payload += Mathf.Abs(W - roundW).CompareTo(0.01f) < 0 ? roundW.ToString() : W.ToString("F2", CultureInfo.InvariantCulture);
             payload += ",";
             // frame count
-            payload += F.ToString();
+            payload += FrameCount.ToString();
             payload += ",";
             // block type
-            payload += ((int)T).ToString();
+            payload += ((int)BlockType).ToString();
 
             return payload;
         }
@@ -67,19 +67,19 @@ namespace Assets.Cengatrix.Scripts
             string[] data = payload.Split(new char[] { ',' });
 
             // X
-            float X = Convert.ToSingle(data[0], CultureInfo.InvariantCulture);
+            float x = Convert.ToSingle(data[0], CultureInfo.InvariantCulture);
             // Y
-            float Y = Convert.ToSingle(data[1], CultureInfo.InvariantCulture);
+            float y = Convert.ToSingle(data[1], CultureInfo.InvariantCulture);
             // Z
-            float Z = Convert.ToSingle(data[2], CultureInfo.InvariantCulture);
+            float z = Convert.ToSingle(data[2], CultureInfo.InvariantCulture);
             // W
-            float W = Convert.ToSingle(data[3], CultureInfo.InvariantCulture);
+            float w = Convert.ToSingle(data[3], CultureInfo.InvariantCulture);
             // Frame count
-            int F = Convert.ToInt32(data[4]);
+            int frameCount = Convert.ToInt32(data[4]);
             // Block type
-            BlockType T = (BlockType)Convert.ToInt32(data[5]);
+            BlockType blockType = (BlockType)Convert.ToInt32(data[5]);
             // Create and return BlockData using constructor
-            return new BlockData(X, Y, Z, W, F, T);
+            return new BlockData(x, y, z, w, frameCount, blockType);
         }
     }
 }

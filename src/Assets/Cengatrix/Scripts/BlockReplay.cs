@@ -123,11 +123,11 @@ namespace Assets.Cengatrix.Scripts
             var currentFrame = Time.frameCount + _replaySpeedFrameOffset;
             // Hidden until its first recorded frame comes, so a block appears when it did in
             // recording.
-            if (_nextBlockData.F + FrameOffset > currentFrame)
+            if (_nextBlockData.FrameCount + FrameOffset > currentFrame)
             {
                 _spriteRenderer.enabled = false;
             }
-            else if (_nextBlockData.F + FrameOffset <= currentFrame)
+            else if (_nextBlockData.FrameCount + FrameOffset <= currentFrame)
             {
                 _spriteRenderer.enabled = true;
 
@@ -171,9 +171,6 @@ namespace Assets.Cengatrix.Scripts
             // Make block passive to prevent concurrent modification exception
             Passive = true;
 
-            // Get the block type
-            BlockType blockType = BlockType;
-
             // Get the blockid from blockspawner
             int blockId = BlockSpawner.Instance.IncreaseBlockId();
             
@@ -192,7 +189,7 @@ namespace Assets.Cengatrix.Scripts
             // Set id
             block.BlockId = blockId;
             // Set block type
-            block.BlockType = blockType;
+            block.BlockType = BlockType;
 
             rb2.velocity = Vector2.zero;
             // Held so the block stays put after replay until a landing releases passive blocks.

@@ -68,14 +68,14 @@ namespace Assets.Cengatrix.Scripts
 
             go.transform.position = transform.position;
 
-            Block b = go.GetComponent<Block>();
+            Block block = go.GetComponent<Block>();
             // Each spawned block takes the current id and advances the counter, so ids stay unique
             // until ResetBlockId.
-            SetBlockId(b);
+            SetBlockId(block);
             ActiveBlock = go;
         
 
-            b.PushDown();
+            block.PushDown();
         }
 
         public void StopSpawner()

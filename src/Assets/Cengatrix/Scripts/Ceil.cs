@@ -28,8 +28,6 @@ namespace Assets.Cengatrix.Scripts
             // Only objects tagged T_Block are considered.
             if (other.gameObject.tag != "T_Block")
                 return;
-
-            Block block = other.gameObject.GetComponent<Block>();
         }
     }
 }

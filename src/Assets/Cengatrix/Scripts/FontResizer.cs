@@ -33,9 +33,8 @@ namespace Assets.Cengatrix.Scripts
         {
             // Example: base 30 at reference height 1080 on a 1920-pixel screen gives 30 * 1920 /
             // 1080 = 53.33, rounded to 53. A zero UiBaseScreenHeight divides by zero.
-            var scalingFactor = ((float)Screen.height) / UiBaseScreenHeight;
-            var scaledSize = (int)Mathf.RoundToInt(baseFontSize * scalingFactor);
-            return scaledSize;
+            var scalingFactor = Screen.height / UiBaseScreenHeight;
+            return Mathf.RoundToInt(baseFontSize * scalingFactor);
         }
     }
 }

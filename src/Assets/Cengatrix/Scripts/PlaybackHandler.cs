@@ -134,7 +134,7 @@ namespace Assets.Cengatrix.Scripts
             yield return null;
 
             // Every block starts as many frames after now as it did after the first sample.
-            int firstFrame = records.Count > 0 ? records.Min(record => record.Value.First().F) : 0;
+            int firstFrame = records.Count > 0 ? records.Min(record => record.Value.First().FrameCount) : 0;
 
             _replayingGOCount = records.Count;
             State = PlaybackHandlerState.Playing;
@@ -143,14 +143,14 @@ namespace Assets.Cengatrix.Scripts
             {
                 var first = record.Value.First();
 
-                GameObject go = Instantiate(ReplayBlocks[(int)first.T]);
+                GameObject go = Instantiate(ReplayBlocks[(int)first.BlockType]);
                 go.transform.position = new Vector2(first.X, first.Y);
                 go.transform.rotation = new Quaternion(0, 0, first.Z, first.W);
 
                 var blockReplay = go.GetComponent<BlockReplay>();
                 // A copy: the replay uses its samples up, the records keep them.
                 blockReplay.BlockDataList = new List<BlockData>(record.Value);
-                blockReplay.BlockType = first.T;
+                blockReplay.BlockType = first.BlockType;
                 blockReplay.FrameOffset = Time.frameCount - firstFrame;
 
                 GameEngine.Instance.AddGOToScene(go);
