@@ -51,8 +51,7 @@ namespace Assets.Curling.Scripts
         {
             try
             {
-                var item = JsonUtility.FromJson<DataItem>(payload);
-                return item;
+                return JsonUtility.FromJson<DataItem>(payload);
             }
             catch (System.Exception)
             {

@@ -70,9 +70,9 @@ namespace Assets.Curling.Scripts
             }
 
             // The scale is read before Hide and then passed to the controller.
-            Vector3 transform = ball.transform.localScale;
+            Vector3 scale = ball.transform.localScale;
             ball.GetComponent<BallController>().Hide();
-            _gameController.CollectBall(ball.GetComponent<BallController>(), transform);
+            _gameController.CollectBall(ball.GetComponent<BallController>(), scale);
         }
 
         void OnTriggerStay2D(Collider2D other)

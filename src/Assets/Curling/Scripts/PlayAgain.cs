@@ -7,13 +7,13 @@ namespace Assets.Curling.Scripts
     {
         private GameController _gameControllerScript;
         private Common.Scripts.UnityJavaBridge _unityJavaBridgeScript;
-        private UIController _uiControllereScript;
+        private UIController _uiControllerScript;
 
         void Start()
         {
             _gameControllerScript = GameObject.Find("GameController").GetComponent<GameController>();
             _unityJavaBridgeScript = GameObject.Find("UnityJavaBridge").GetComponent<Common.Scripts.UnityJavaBridge>();
-            _uiControllereScript = GameObject.Find("Canvas").GetComponent<UIController>();
+            _uiControllerScript = GameObject.Find("Canvas").GetComponent<UIController>();
         }
 
         void Update()
@@ -38,7 +38,7 @@ namespace Assets.Curling.Scripts
             _gameControllerScript.BaseScoreGreen = 0;
             _gameControllerScript.BaseScoreYellow = 0;
             _gameControllerScript.startGame();
-            _uiControllereScript.SetActiveWinLosePanel(false);
+            _uiControllerScript.SetActiveWinLosePanel(false);
         }
     }
 }

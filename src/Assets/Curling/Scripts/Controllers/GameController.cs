@@ -33,7 +33,7 @@ namespace Assets.Curling.Scripts.Controllers {
         private PlayState _playState;
         public PlayerTurn _playerTurn;
 
-        private bool controllerInitiliazed;
+        private bool controllerInitialized;
         private bool _isGameOpen;
         public TestConfig testConfig;
         private GameState _gameState;
@@ -76,7 +76,7 @@ namespace Assets.Curling.Scripts.Controllers {
                 data = testConfig.getTestData();
                 isMyTurn = true;
             }
-            controllerInitiliazed = true;
+            controllerInitialized = true;
 
             // Handle state
             var turn = _unityJavaBridgeScript.initMessage.turn;
@@ -135,14 +135,14 @@ namespace Assets.Curling.Scripts.Controllers {
                 // base, yellow new, green left, yellow left). Any other length keeps the defaults
                 // of 5 left.
                 var baseData = data.Split(new[]{'*'})[0].Split(new[]{','});
-                int numberOfGreenBallsDroppedThisTurn = 5;
-                int numberOfYellowBallsDroppedThisTurn = 5;
+                int greenBallsLeft = 5;
+                int yellowBallsLeft = 5;
                 if (baseData.Length == 4) {
                     // First Turn
                     BaseScoreGreen = int.Parse(baseData[0]);
                     BaseScoreYellow = int.Parse(baseData[1]);
-                    numberOfGreenBallsDroppedThisTurn = int.Parse(baseData[2]);
-                    numberOfYellowBallsDroppedThisTurn = int.Parse(baseData[3]);
+                    greenBallsLeft = int.Parse(baseData[2]);
+                    yellowBallsLeft = int.Parse(baseData[3]);
                 }
                 else if (baseData.Length == 6) {
                     // Next turn
@@ -150,16 +150,16 @@ namespace Assets.Curling.Scripts.Controllers {
                     NewBaseScoreGreen = int.Parse(baseData[1]);
                     BaseScoreYellow = int.Parse(baseData[2]);
                     NewBaseScoreYellow = int.Parse(baseData[3]);
-                    numberOfGreenBallsDroppedThisTurn = int.Parse(baseData[4]);
-                    numberOfYellowBallsDroppedThisTurn = int.Parse(baseData[5]);
+                    greenBallsLeft = int.Parse(baseData[4]);
+                    yellowBallsLeft = int.Parse(baseData[5]);
                 }
            
                 // Drops the sizes already thrown from the front. For example, 3 left means the
                 // first 2 are removed. More than 5 left removes nothing, and fewer than 0 fails.
-                for (int i = 0; i < 5-numberOfGreenBallsDroppedThisTurn; i++) {
+                for (int i = 0; i < 5-greenBallsLeft; i++) {
                     greenBallsQueue.RemoveAt(0);
                 }
-                for (int i = 0; i < 5 - numberOfYellowBallsDroppedThisTurn; i++) {
+                for (int i = 0; i < 5 - yellowBallsLeft; i++) {
                     yellowBallsQueue.RemoveAt(0);
                 }
 
@@ -274,11 +274,6 @@ namespace Assets.Curling.Scripts.Controllers {
                 if (greenBallsQueue.Count == 0 && yellowBallsQueue.Count == 0) {
                     var greenWon = _greenPoints+BaseScoreGreen+NewBaseScoreGreen > _yellowPoints+BaseScoreYellow+NewBaseScoreYellow;
                     var yellowWon = _greenPoints + BaseScoreGreen + NewBaseScoreGreen < _yellowPoints + BaseScoreYellow + NewBaseScoreYellow;
-                    var turn = _playerTurn;
-                    // The computed turn is not used below.
-                    if (_playState == PlayState.Playing) {
-                        turn = _playerTurn == PlayerTurn.Green ? PlayerTurn.Yellow : PlayerTurn.Green;
-                    }
                     UnityJavaBridge.GameState state;
                     // When creator is 1 the local player is green. Otherwise the local player is
                     // yellow and the results are mirrored.
@@ -464,7 +459,7 @@ namespace Assets.Curling.Scripts.Controllers {
             this.isMyTurn = turn == UnityJavaBridge.TAG_TURN_MY_TURN;
             // Before Start has run, only the fields are stored. Start then begins the game from
             // them.
-            if(controllerInitiliazed) {
+            if(controllerInitialized) {
                 if (_isGameOpen) {
                     Restart();
                 }
@@ -577,7 +572,6 @@ namespace Assets.Curling.Scripts.Controllers {
         }
 
         IEnumerator CollectItemAnim(GameObject item, int order) {
-            var flyingBalls = 1;
             yield return new WaitForFixedUpdate();
             {
                 GameObject target = null;
@@ -602,9 +596,8 @@ namespace Assets.Curling.Scripts.Controllers {
                 curveY.AddKey(0.2f, item.transform.localPosition.y + Random.Range(-1f, 0));
 
                 float startTime = Time.time;
-                // flyingBalls is always 1, so the speed is 2.25. The curve time reaches 0.4 after
-                // about 0.9 seconds.
-                float speed = 2f + flyingBalls * 0.25f;
+                // The curve time reaches 0.4 after about 0.9 seconds.
+                float speed = 2.25f;
                 float distCovered = 0.0f;
                 while (distCovered < 0.4f) {
                     distCovered = (Time.time - startTime) / speed;

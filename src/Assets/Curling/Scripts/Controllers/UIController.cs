@@ -72,7 +72,7 @@ namespace Assets.Curling.Scripts.Controllers
 
             foreach (float scale in yellowBalls)
             {
-                GameObject newBallUI = Instantiate(yellowUIElement) as GameObject;
+                GameObject newBallUI = Instantiate(yellowUIElement);
                 newBallUI.transform.localScale = new Vector3(scale, scale, newBallUI.transform.localScale.z);
                 // Passing false keeps the local scale set above instead of adjusting it to the
                 // slot's transform.
@@ -85,7 +85,7 @@ namespace Assets.Curling.Scripts.Controllers
 
             foreach (float scale in greenBalls)
             {
-                GameObject newBallUI = Instantiate(greenUIElement) as GameObject;
+                GameObject newBallUI = Instantiate(greenUIElement);
                 newBallUI.transform.localScale = new Vector3(scale, scale, newBallUI.transform.localScale.z);
                 newBallUI.transform.SetParent(greenUISlot, false);
             }
@@ -105,10 +105,6 @@ namespace Assets.Curling.Scripts.Controllers
         {
             Camera mainCam = GameObject.Find("Main Camera").GetComponent<Camera>();
             Quaternion initRotation = mainCam.transform.rotation;
-            Vector3 go1originPosition = GreenText.gameObject.transform.position;
-            Vector3 go2originPosition = YellowText.gameObject.transform.position;
-            Vector3 slot1originPosition = yellowUISlot.gameObject.transform.position;
-            Vector3 slot2originPosition = greenUISlot.gameObject.transform.position;
             if (isCreator == 1)
             {
                 mainCam.transform.rotation = new Quaternion(initRotation.x, initRotation.y, 0, 0);
