@@ -85,7 +85,7 @@ namespace Assets.CookieBlast.Scripts.MyScripts
             
             // Empty data means there is no move to replay. Empty data with any turn other than 1
             // only logs and leaves the state as it was.
-            if (data == string.Empty && message.turn == 1)
+            if (data == string.Empty && message.turn == UnityJavaBridge.TAG_TURN_MY_TURN)
             {
                 SetGameState(GAME_STATE.MY_TURN);
             }
@@ -99,10 +99,10 @@ namespace Assets.CookieBlast.Scripts.MyScripts
                     // values leave NextState unchanged.
                     switch (message.turn)
                     {
-                        case 0:
+                        case UnityJavaBridge.TAG_TURN_OPPONENT_TURN:
                             SetNextGameState(GAME_STATE.OPPONENT_TURN);
                             break;
-                        case 1:
+                        case UnityJavaBridge.TAG_TURN_MY_TURN:
                             SetNextGameState(GAME_STATE.MY_TURN);
                             break;
                     } 
@@ -195,7 +195,7 @@ namespace Assets.CookieBlast.Scripts.MyScripts
                      break;
             }
             
-            if (data == string.Empty && message.turn == 1)
+            if (data == string.Empty && message.turn == UnityJavaBridge.TAG_TURN_MY_TURN)
             {
                 SetGameState(GAME_STATE.MY_TURN);
             }
@@ -264,14 +264,14 @@ namespace Assets.CookieBlast.Scripts.MyScripts
             // Layout is count N, then N tags, then N values, and tag i's value sits at i + N.
             // Example: "2|tik|sik|5|7" gives TouchedItemKey "5" and SwappedItemKey "7". A value
             // holding '|' would shift every later field.
-            var rows = data.Split('|');
+            var fields = data.Split('|');
 
-            var numberOfSizes = int.Parse(rows[0]);
-            for (int i = 1; i <= numberOfSizes; i++)
+            var numberOfTags = int.Parse(fields[0]);
+            for (int i = 1; i <= numberOfTags; i++)
             {
-                var values = rows[i + numberOfSizes];
+                var values = fields[i + numberOfTags];
                 // Unknown tags are skipped.
-                switch (rows[i])
+                switch (fields[i])
                 {
                     case "ibd":
                         InitialBoardItemsData = new List<string>(values.Split(','));

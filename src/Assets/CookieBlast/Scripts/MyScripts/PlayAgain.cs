@@ -14,20 +14,20 @@ namespace Assets.CookieBlast.Scripts.MyScripts {
         /// </summary>
         public void RestartGame()
         {
-            var _unityJavaBridge = UnityEngine.GameObject.Find("UnityJavaBridge").GetComponent<UnityJavaBridge>();
-            _unityJavaBridge.initMessage.data = String.Empty;
-            _unityJavaBridge.initMessage.boolean_extra = false;
-            _unityJavaBridge.initMessage.command = UnityJavaBridge.TAG_COMMAND_OPEN_GAME;
-            _unityJavaBridge.initMessage.creator = 1;
-            _unityJavaBridge.initMessage.turn = 1;
-            _unityJavaBridge.PlayAgainPressed = true;
+            var unityJavaBridge = UnityEngine.GameObject.Find("UnityJavaBridge").GetComponent<UnityJavaBridge>();
+            unityJavaBridge.initMessage.data = String.Empty;
+            unityJavaBridge.initMessage.boolean_extra = false;
+            unityJavaBridge.initMessage.command = UnityJavaBridge.TAG_COMMAND_OPEN_GAME;
+            unityJavaBridge.initMessage.creator = 1;
+            unityJavaBridge.initMessage.turn = UnityJavaBridge.TAG_TURN_MY_TURN;
+            unityJavaBridge.PlayAgainPressed = true;
             AudioManager.instance.ButtonClickAudio();
             toReloadScene.PerformTransition();
 
-            var _board = GameObject.Find("Board").GetComponent<Board>();
+            var board = GameObject.Find("Board").GetComponent<Board>();
             // Clears simulation and loaded data so the reloaded level holds nothing from the
             // previous match.
-            _board.ClearSimulationData();
+            board.ClearSimulationData();
             GameEngine.Instance.ClearLoadedData();
             LevelLoader.instance.LoadLevel(true);
 
