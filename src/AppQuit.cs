@@ -31,7 +31,6 @@ public class AppQuit : MonoBehaviour {
 	private UnityJavaBridge GetUnityJavaBridge()
 	{
 		GameObject unityJavaBridge = GameObject.Find("UnityJavaBridge");
-		UnityJavaBridge unityJavaBridgeScript = unityJavaBridge == null ? null : unityJavaBridge.GetComponent<UnityJavaBridge>();
-		return unityJavaBridgeScript;
+		return unityJavaBridge == null ? null : unityJavaBridge.GetComponent<UnityJavaBridge>();
 	}
 }

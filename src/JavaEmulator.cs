@@ -121,8 +121,7 @@ public class JavaEmulator : MonoBehaviour
             // datafile.
             if (FixedData)
             {
-                var data = dict["data"].ToString();
-                message.data = data;
+                message.data = dict["data"].ToString();
             }
             else if (EmptyData)
             {
@@ -130,13 +129,11 @@ public class JavaEmulator : MonoBehaviour
             }
             else if (ReadFromInitialData)
             {
-                var data = File.ReadAllText(dict["initdatafile"].ToString());
-                message.data = data;
+                message.data = File.ReadAllText(dict["initdatafile"].ToString());
             }
             else
             {
-                var data = File.ReadAllText(dict["datafile"].ToString());
-                message.data = data;
+                message.data = File.ReadAllText(dict["datafile"].ToString());
             }
 
             // Serialised to JSON to go through the same entry point as a real host message.
@@ -182,8 +179,7 @@ public class JavaEmulator : MonoBehaviour
         
                 if (FixedData)
                 {
-                    var data = dict["data"].ToString();
-                    message.data = data;
+                    message.data = dict["data"].ToString();
                 }
                 else if (EmptyData)
                 {
@@ -191,8 +187,7 @@ public class JavaEmulator : MonoBehaviour
                 }
                 else
                 {
-                    var data = File.ReadAllText(dict["datafile"].ToString());
-                    message.data = data;
+                    message.data = File.ReadAllText(dict["datafile"].ToString());
                 }
 
                 unityJavaBridge.FromJava(JsonUtility.ToJson(message));
@@ -228,8 +223,7 @@ public class JavaEmulator : MonoBehaviour
 
                 Dictionary<string, object> dict = Json.Deserialize(_confFile.text) as Dictionary<string, object>;
 
-                var data = File.ReadAllText(dict["comingdatafile"].ToString());
-                message.data = data;
+                message.data = File.ReadAllText(dict["comingdatafile"].ToString());
 
                 unityJavaBridge.FromJava(JsonUtility.ToJson(message));
 
